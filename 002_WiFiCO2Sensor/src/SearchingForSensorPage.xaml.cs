@@ -1,0 +1,34 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace WiFiCO2Sensor
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SearchingForSensorPage
+    {
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            this.loadingLabel.Text = LocalizeUtils.GetString("STR_LOADING");
+
+            // Started each time the page appears, so returning to it shows loading again.
+            this.indicator.IsRunning = true;
+        }
+
+        /// <summary>
+        /// Property names are lowercase to match the field names of the sensor data.
+        /// </summary>
+        private class StaDataTemp
+        {
+            public string bssid { get; set; }
+            public string ip { get; set; }
+
+            public string mac { get; set; }
+
+            public string version { get; set; }
+        }
+
+    }
+}
