@@ -2,16 +2,13 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Android.Runtime;
-using Android.Widget;
 using Android.Net;
 using Android.Net.Wifi;
-using Android.Provider;
 using Android.Content;
 using Android.OS;
 using Xamarin.Essentials;
 using WiFiCO2Sensor;
 using WiFiCO2Sensor.Droid;
-using Permission = Android.Content.PM.Permission;
 
 [assembly: Xamarin.Forms.Dependency(typeof(ChangeApService))]
 namespace WiFiCO2Sensor.Droid

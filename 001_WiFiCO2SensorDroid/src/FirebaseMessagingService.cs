@@ -2,15 +2,11 @@ using System;
 
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.Util;
-using AndroidX.Core.App;
 
 using Firebase.Messaging;
 using Xamarin.Forms;
 using WiFiCO2Sensor.Droid;
-using WiFiCO2Sensor.Models;
-using Android.Telephony;
 
 namespace WiFiCO2Sensor.Droid
 {
@@ -44,17 +40,18 @@ namespace WiFiCO2Sensor.Droid
             }
 
             // The suffix picks the alert kind. For example "Room1_CO2" becomes the title "CO2アラート"
-            // with the text "Room1". A value with neither suffix is shown with an empty title.
+            // with the text "Room1". Only the suffix itself is removed, so "Room2_CO2" keeps "Room2".
+            // A value with neither suffix is shown with an empty title.
             if (!string.IsNullOrEmpty(title))
             {
                 if (title.EndsWith("_CO2"))
                 {
-                    title = title.TrimEnd(new char[] { '_', 'C', 'O', '2' });
+                    title = title.Substring(0, title.Length - "_CO2".Length);
                     tempVal = "CO2アラート";
                 }
                 else if (title.EndsWith("_TEMP"))
                 {
-                    title = title.TrimEnd(new char[] { '_', 'T', 'E', 'M', 'P' });
+                    title = title.Substring(0, title.Length - "_TEMP".Length);
                     tempVal = "温度アラート";
                 }
                 ShowNotification(tempVal, title);

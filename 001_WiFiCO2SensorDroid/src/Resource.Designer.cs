@@ -10,6 +10,28 @@ namespace WiFiCO2Sensor.Droid {
 		
 		public partial class Styleable {
 			
+			public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMenuView, ActionMode,
+				ActivityChooserView, AlertDialog, AnimatedStateListDrawableCompat, AnimatedStateListDrawableItem,
+				AnimatedStateListDrawableTransition, AppBarLayout, AppBarLayoutStates, AppBarLayout_Layout,
+				AppCompatImageView, AppCompatSeekBar, AppCompatTextHelper, AppCompatTextView, AppCompatTheme, Badge,
+				BottomAppBar, BottomNavigationView, BottomSheetBehavior_Layout, ButtonBarLayout, CardView, Chip,
+				ChipGroup, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout, ColorStateListItem, CompoundButton,
+				CoordinatorLayout, CoordinatorLayout_Layout, DrawableStates, DrawerArrowToggle, DrawerLayout,
+				ExtendedFloatingActionButton, ExtendedFloatingActionButton_Behavior_Layout, FloatingActionButton,
+				FloatingActionButton_Behavior_Layout, FlowLayout, FontFamily, FontFamilyFont, ForegroundLinearLayout,
+				Fragment, FragmentContainerView, GradientColor, GradientColorItem, Insets, ItemsViewRendererTheme,
+				LinearLayoutCompat, LinearLayoutCompat_Layout, ListPopupWindow, LoadingImageView, MaterialAlertDialog,
+				MaterialAlertDialogTheme, MaterialAutoCompleteTextView, MaterialButton, MaterialButtonToggleGroup,
+				MaterialCalendar, MaterialCalendarItem, MaterialCardView, MaterialCheckBox, MaterialRadioButton,
+				MaterialShape, MaterialTextAppearance, MaterialTextView, MenuGroup, MenuItem, MenuView, NavigationView,
+				PopupWindow, PopupWindowBackgroundState, RangeSlider, RecycleListView, RecyclerView,
+				ScrimInsetsFrameLayout, ScrollingViewBehavior_Layout, ScrollViewRendererTheme, SearchView,
+				SfBusyIndicator, SfCheckBox, SfSegmentedControl, ShapeableImageView, ShapeAppearance, SignInButton,
+				Slider, Snackbar, SnackbarLayout, Spinner, StateListDrawable, StateListDrawableItem,
+				SwipeRefreshLayout, SwitchCompat, SwitchMaterial, TabItem, TabLayout, TextAppearance,
+				TextInputEditText, TextInputLayout, ThemeEnforcement, Toolbar, Tooltip, View, ViewBackgroundHelper,
+				ViewPager2, ViewStubCompat;
+			
 			static Styleable() {
 				ActionBar = new int[] {
 						2130903094,
@@ -1057,6 +1079,19 @@ namespace WiFiCO2Sensor.Droid {
 			}
 			
 			private Xml() {
+			}
+		}
+		
+		public partial class Drawable {
+			
+			// aapt resource value: 0x7f080000
+			public const int notification_icon = 2131230720;
+			
+			static Drawable() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
 			}
 		}
 	}

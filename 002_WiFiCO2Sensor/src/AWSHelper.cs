@@ -28,10 +28,10 @@ namespace WiFiCO2Sensor
         static readonly string CLIENTAPP_ID = "YOUR_APP_CLIENT_ID";
         static readonly string CLIENTAPP_SECLET = "YOUR_APP_CLIENT_SECRET";
         static readonly string FED_POOL_ID = "YOUR_IDENTITY_POOL_ID";
-        static readonly string WFCO2HOST = "https://sensor-api.example/prod";
+        static readonly string WFCO2HOST = Environment.GetEnvironmentVariable("WFCO2HOST") ?? "https://sensor-api.example/prod";
         static readonly string xApiKey = "xxxx";
-        static readonly string URI_COGNITO_SNS_LOGIN = "https://sensor-auth.example/login";
-        static readonly string URI_COGNITO_SNS_TOKEN = "https://sensor-auth.example/oauth2/token";
+        static readonly string URI_COGNITO_SNS_LOGIN = Environment.GetEnvironmentVariable("URI_COGNITO_SNS_LOGIN") ?? "https://sensor-auth.example/login";
+        static readonly string URI_COGNITO_SNS_TOKEN = Environment.GetEnvironmentVariable("URI_COGNITO_SNS_TOKEN") ?? "https://sensor-auth.example/oauth2/token";
         static readonly string URI_COGNITO_SNS_REDIRECT = "sensorapp://redirect";
 
         static readonly string StageName = "prod";
@@ -453,7 +453,7 @@ namespace WiFiCO2Sensor
         {
             using (WebClient wc = new WebClient())
             {
-                wc.DownloadString("https://www.google.co.jp");
+                wc.DownloadString(Environment.GetEnvironmentVariable("INTERNET_CHECK_URL") ?? "https://www.google.co.jp");
                 wc.Dispose();
             }
         }

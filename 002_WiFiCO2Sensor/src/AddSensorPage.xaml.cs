@@ -1,11 +1,7 @@
 using System;
 using System.Resources;
 using System.Text.Json;
-using WiFiCO2Sensor.Command;
-using WiFiCO2Sensor.Dialog;
 using WiFiCO2Sensor.Resources;
-using WiFiCO2Sensor.SmartConfig;
-using WiFiCO2Sensor.Track;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -175,7 +175,7 @@ namespace WiFiCO2Sensor
                 OffsetX = 20
             };
             legend.SetBinding(ChartLegend.SeriesProperty, new Binding(".", source: CurrentPoint));
-            legend.ItemTemplate = new DataTemplate(LoadLegendItemTemplate);
+            legend.ItemTemplate = CreateCurrentPointMarkerTemplate();
             graph.Legend = legend;
 
             layout.Children.Add(graph,

@@ -1,4 +1,3 @@
-using Prism.Commands;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;

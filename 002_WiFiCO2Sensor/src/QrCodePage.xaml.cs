@@ -128,7 +128,7 @@ namespace WiFiCO2Sensor
                     // scanner is not left on top.
                     await Navigation.PopModalAsync();
 
-                    if (cMode == WFEVS.CONNECTION_MODE.CONNECT_BY_UNKNOWN)
+                    if (cMode == WFEVS.CONNECTION_MODE.CONNECT_BY_AP_MODE)
                     {
                         bool res = await DisplayAlert(AppResources.STR_CONNECT_TO_SENSOR, AppResources.STR_CONNECT_SENSOR_MACADDRESS1 + result.Text.ToLower() + AppResources.STR_CONNECT_SENSOR_MACADDRESS2, AppResources.STR_YES, AppResources.STR_NO);
                         if (res)
@@ -248,7 +248,7 @@ namespace WiFiCO2Sensor
 
                             });
                             // The sensor is reached at a fixed address on its own access point.
-                            IPAddress addr = IPAddress.Parse("192.168.10.1");
+                            IPAddress addr = IPAddress.Parse(Environment.GetEnvironmentVariable("SENSOR_AP_ADDRESS") ?? "192.168.10.1");
                             // The page is swapped here, but StopIndicator below still runs on this
                             // page.
                             Application.Current.MainPage = new ConnectRouterPage(macAddress, addr, certResponse, originalSsid);

@@ -7,11 +7,15 @@ namespace WiFiCO2Sensor
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchingForSensorPage
     {
+        public SearchingForSensorPage()
+        {
+            InitializeComponent();
+        }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            this.loadingLabel.Text = LocalizeUtils.GetString("STR_LOADING");
+            this.loadingLabel.Text = WiFiCO2Sensor.Resources.AppResources.STR_LOADING;
 
             // Started each time the page appears, so returning to it shows loading again.
             this.indicator.IsRunning = true;

@@ -1,4 +1,4 @@
-using DataClass;
+using static WiFiCO2Sensor.DataClass;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -138,9 +138,9 @@ namespace WiFiCO2Sensor
             // Execution still continues past this block afterwards.
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
-                await DisplayAlert(Resources.AppResources.STR_WARNING,
-                     Resources.AppResources.STR_INVALID_NETWORK,
-                     Resources.AppResources.STR_OK);
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING,
+                     WiFiCO2Sensor.Resources.AppResources.STR_INVALID_NETWORK,
+                     WiFiCO2Sensor.Resources.AppResources.STR_OK);
 
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
             }
@@ -153,9 +153,9 @@ namespace WiFiCO2Sensor
             }
             catch (Exception)
             {
-                await DisplayAlert(Resources.AppResources.STR_WARNING,
-                    Resources.AppResources.STR_INVALID_NETWORK,
-                    Resources.AppResources.STR_OK);
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING,
+                    WiFiCO2Sensor.Resources.AppResources.STR_INVALID_NETWORK,
+                    WiFiCO2Sensor.Resources.AppResources.STR_OK);
 
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
             }
@@ -205,10 +205,10 @@ namespace WiFiCO2Sensor
             // the default back navigation while the dialog is open.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                if (await DisplayAlert(Resources.AppResources.STR_CONFRIRMATION,
-                    Resources.AppResources.STR_CONFIRM_FINISH,
-                    Resources.AppResources.STR_OK,
-                    Resources.AppResources.STR_CANCEL) == true)
+                if (await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_CONFRIRMATION,
+                    WiFiCO2Sensor.Resources.AppResources.STR_CONFIRM_FINISH,
+                    WiFiCO2Sensor.Resources.AppResources.STR_OK,
+                    WiFiCO2Sensor.Resources.AppResources.STR_CANCEL) == true)
                 {
                     base.OnBackButtonPressed();
                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
@@ -395,9 +395,9 @@ namespace WiFiCO2Sensor
             }
             else
             {
-                await DisplayAlert(Resources.AppResources.STR_CONFRIRMATION,
-                    Resources.AppResources.STR_SENSOR_OFFLINE,
-                    Resources.AppResources.STR_OK);
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_CONFRIRMATION,
+                    WiFiCO2Sensor.Resources.AppResources.STR_SENSOR_OFFLINE,
+                    WiFiCO2Sensor.Resources.AppResources.STR_OK);
             }
         }
 

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DataClass;
+using static WiFiCO2Sensor.DataClass;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Prism.Mvvm;
 using System.Windows.Input;
 using WiFiCO2Sensor.Resources;
 using ZXing.Mobile;

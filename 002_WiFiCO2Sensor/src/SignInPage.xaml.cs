@@ -31,7 +31,7 @@ namespace WiFiCO2Sensor
             // repeats the check. Awaiting the alert lets the user read it before the close is
             // attempted.
             if(Connectivity.NetworkAccess != NetworkAccess.Internet) {
-                await DisplayAlert(Resources.AppResources.STR_WARNING, Resources.AppResources.STR_INVALID_NETWORK, Resources.AppResources.STR_OK);
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING, WiFiCO2Sensor.Resources.AppResources.STR_INVALID_NETWORK, WiFiCO2Sensor.Resources.AppResources.STR_OK);
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
             }
 
@@ -40,7 +40,7 @@ namespace WiFiCO2Sensor
                 // same warning before closing.
                 AWSHelper.IsInternetAccess();
             } catch(Exception e) {
-                await DisplayAlert(Resources.AppResources.STR_WARNING, Resources.AppResources.STR_INVALID_NETWORK, Resources.AppResources.STR_OK);
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING, WiFiCO2Sensor.Resources.AppResources.STR_INVALID_NETWORK, WiFiCO2Sensor.Resources.AppResources.STR_OK);
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
             }
         }

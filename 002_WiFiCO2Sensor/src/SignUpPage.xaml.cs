@@ -4,7 +4,6 @@ using Amazon;
 using Amazon.CognitoIdentity;
 using Amazon.CognitoIdentityProvider;
 using Amazon.S3;
-using Amazon.CognitoIdentity.Model;
 using Amazon.CognitoIdentityProvider.Model;
 using Amazon.S3.Model;
 using Amazon.Extensions.CognitoAuthentication;

@@ -9,6 +9,14 @@ namespace WiFiCO2Sensor
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TopPage
     {
+        private bool isWarningPopup;
+        private int popupEventCode;
+
+        public TopPage()
+        {
+            InitializeComponent();
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();

@@ -114,6 +114,11 @@ namespace WiFiCO2Sensor {
         private const int CMD_GET_MEASUREMENT_SETTING = 0x48;
         public const int CMD_FACTORY_RESET = 0xA5;
 
+        // Request types for CreatePayload
+        public enum Type {
+            ReqSsidUpdate = CMD_GET_WIFI_SCAN_RESULT,   // Get the sensor's access-point list
+        }
+
         // Sending and receiving UDP packets
         public string[] ssidList;                           // List of wireless SSIDs acquired in AP mode
         UdpClient udpForSend;                               // UDP client for sending

@@ -1,7 +1,6 @@
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Syncfusion.XForms.Buttons.SfSwitch;
 
 namespace WiFiCO2Sensor
 {
