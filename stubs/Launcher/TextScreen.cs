@@ -37,7 +37,7 @@ namespace Launcher
 
         readonly MainLoop loop;
         readonly TextWriter output;
-        readonly object writing = new object();
+        readonly Func<bool> atLineStart;
         List<string> lines;
         List<Item> items;
         List<string> rowParts;
@@ -46,11 +46,12 @@ namespace Launcher
         volatile bool quiet = true;
         bool quitting;
 
-        public TextScreen(MainLoop loop, TextWriter output)
+        public TextScreen(MainLoop loop, TextWriter output, Func<bool> atLineStart)
         {
             this.loop = loop;
             this.output = output;
-            loop.Error += e => Write("! exception: " + e.ToString().Replace("\n", "\n! "));
+            this.atLineStart = atLineStart;
+            loop.Error += Report;
             loop.WorkDone += () =>
             {
                 var activity = FormsAppCompatActivity.Current;
@@ -63,14 +64,17 @@ namespace Launcher
 
         static FormsAppCompatActivity Activity => FormsAppCompatActivity.Current;
 
+        // An exception thrown by the app (or a command's bad argument) is printed; the phone keeps going.
+        void Report(Exception e) => Write("! exception: " + e.ToString().Replace("\n", "\n! "));
+
         public bool Finished { get; private set; }
 
         public void Write(string text)
         {
-            lock (writing)
+            // Console.Out is synchronized on itself: the check and the write go together.
+            lock (output)
             {
-                output.Write(text + "\n");
-                output.Flush();
+                output.Write((atLineStart() ? "" : "\n") + text + "\n");
             }
         }
 
@@ -84,6 +88,25 @@ namespace Launcher
             var m = Regex.Match(line, @"^(\S+)\s*(.*)$");
             string verb = m.Groups[1].Value, rest = m.Groups[2].Value;
             quiet = true;
+            try
+            {
+                Run(verb, rest);
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+            if (!Finished)
+            {
+                loop.WaitIdle();
+                loop.Invoke(PrintScreen);
+            }
+            Write("--- done: " + line + " ---");
+            quiet = false;
+        }
+
+        void Run(string verb, string rest)
+        {
             switch (verb)
             {
                 case "start":
@@ -103,20 +126,23 @@ namespace Launcher
                     Quit();
                     break;
                 default:
-                    loop.Invoke(() => Act(verb, rest));
+                    loop.Invoke(() =>
+                    {
+                        try
+                        {
+                            Act(verb, rest);
+                        }
+                        catch (CommandError e)
+                        {
+                            Error(e.Message);
+                        }
+                    });
                     if (quitting || Activity?.IsFinished == true)
                     {
                         Quit();
                     }
                     break;
             }
-            if (!Finished)
-            {
-                loop.WaitIdle();
-                loop.Invoke(PrintScreen);
-            }
-            Write("--- done: " + line + " ---");
-            quiet = false;
         }
 
         void Until(string rest)
@@ -172,6 +198,12 @@ namespace Launcher
                 return;
             }
             Render();
+            if (Activity.Dialogs.Count > 0 && "tap type check date pick select tab pull menu scan".Split(' ').Contains(verb))
+            {
+                // A dialog is modal: the page behind it takes no touch.
+                Error("an alert or prompt is open: answer it first");
+                return;
+            }
             switch (verb)
             {
                 case "tap":
@@ -192,7 +224,7 @@ namespace Launcher
                     break;
                 case "pick":
                     if (Args(rest, @"^(\S+) (\d+)$", "pick NAME N") is Match k)
-                        With<SfComboBox>(k.Groups[1].Value, b => b.SelectedIndex = int.Parse(k.Groups[2].Value) - 1);
+                        With<SfComboBox>(k.Groups[1].Value, b => b.SelectedIndex = InRange(int.Parse(k.Groups[2].Value), b.ComboBoxSource?.Cast<object>().Count() ?? 0) - 1);
                     break;
                 case "select":
                     if (Args(rest, @"^(?:(\S+) )?(\d+)$", "select [LIST] N") is Match n)
@@ -200,7 +232,7 @@ namespace Launcher
                     break;
                 case "tab":
                     if (Args(rest, @"^\d+$", "tab N") != null)
-                        With<SfTabView>(null, tv => tv.SelectedIndex = int.Parse(rest) - 1);
+                        With<SfTabView>(null, tv => tv.SelectedIndex = InRange(int.Parse(rest), tv.Items.Count) - 1);
                     break;
                 case "pull":
                     var pull = items.Select(i => i.Element).FirstOrDefault(e => e is SfPullToRefresh || e is ListView lv && lv.IsPullToRefreshEnabled);
@@ -301,13 +333,16 @@ namespace Launcher
             Error("'" + spec + "' cannot be tapped");
         }
 
-        static void Select(ListView list, int n)
+        static void Select(ListView list, int n) => list.NotifyRowTapped(InRange(n, list.TemplatedItems.Count) - 1, list.TemplatedItems[n - 1]);
+
+        static int InRange(int n, int count) =>
+            n >= 1 && n <= count ? n : throw new CommandError("there is no number " + n + " on screen (1.." + count + ")");
+
+        class CommandError : Exception
         {
-            if (n < 1 || n > list.TemplatedItems.Count)
+            public CommandError(string message) : base(message)
             {
-                throw new ArgumentOutOfRangeException(nameof(n), "the list has no row " + n);
             }
-            list.NotifyRowTapped(n - 1, list.TemplatedItems[n - 1]);
         }
 
         // Acts on the element named or showing spec (null: the first of that kind on screen); "N.name" is in row N.
@@ -427,7 +462,7 @@ namespace Launcher
 
         void AddDialog(string kind, string title, string message, string answers)
         {
-            lines.Add(kind + " " + title);
+            lines.Add((kind + " " + title).TrimEnd());
             lines.AddRange(Split(message).Select(l => "  " + l));
             lines.Add("  answers: " + answers);
         }
@@ -447,6 +482,7 @@ namespace Launcher
         void Add(Element e, string shown, string text = null)
         {
             items.Add(new Item { Element = e, Name = Name(e), Text = text ?? shown, Row = row });
+            if (shown.Length == 0) return;
             if (rowParts != null) rowParts.Add(shown);
             else lines.Add(shown);
         }

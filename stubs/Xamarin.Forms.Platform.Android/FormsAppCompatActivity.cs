@@ -70,13 +70,18 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // The hardware back key: it cancels an open dialog, else goes to the page in front; false when nothing handled
-        // it, so the activity finishes.
+        // The hardware back key: it cancels an open dialog, closes an open drawer (the flyout), else goes to the page in
+        // front; false when nothing handled it, so the activity finishes.
         public bool BackPressed()
         {
             if (Dialogs.Count > 0)
             {
                 CloseDialog(Dialogs.Last() is AlertArguments ? (object)false : null);
+                return true;
+            }
+            if (TopPage is FlyoutPage flyout && flyout.IsPresented)
+            {
+                flyout.IsPresented = false;
                 return true;
             }
             return TopPage?.SendBackButtonPressed() ?? false;
