@@ -379,7 +379,7 @@ namespace WiFiCO2Sensor
             // After the loop, a non-empty version means the sensor answered, and only then are its
             // settings posted. A failure inside PostSensorSettings is swallowed, so the caller
             // still sees success.
-            if (sensorVersion != "")
+            if (!string.IsNullOrEmpty(sensorVersion))
             {
                 try
                 {

@@ -546,7 +546,8 @@ namespace Launcher
                         var points = (series.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
                         var last = points.LastOrDefault();
                         Add(chart, "chart " + Name(chart) + ": " + (series.Label ?? series.YBindingPath) + " n=" + points.Count
-                            + (last == null ? "" : " last=(" + Value(last, series.XBindingPath) + ", " + Value(last, series.YBindingPath) + ")"));
+                            + (last == null ? "" : " last=(" + Value(last, series.XBindingPath) + ", " + Value(last, series.YBindingPath) + ")")
+                            + (series.Color == Color.Default ? "" : " color=" + series.Color.ToHex()));
                     }
                     return;
                 case SfBarcode barcode:

@@ -55,9 +55,28 @@ namespace WiFiCO2Sensor.Tests
             Screen = LastScreen(Wait("start", 60));
         }
 
+        // Folders of this run, removed when the run ends
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "wfco2-tests-" + Process.GetCurrentProcess().Id);
+
+        static Phone()
+        {
+            EventHandler remove = (_, __) =>
+            {
+                try
+                {
+                    Directory.Delete(Root, true);
+                }
+                catch (Exception)
+                {
+                }
+            };
+            AppDomain.CurrentDomain.DomainUnload += remove;
+            AppDomain.CurrentDomain.ProcessExit += remove;
+        }
+
         public static string NewFolder()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "wfco2test-" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            var dir = Path.Combine(Root, Guid.NewGuid().ToString("N").Substring(0, 12));
             Directory.CreateDirectory(dir);
             return dir;
         }
@@ -288,6 +307,17 @@ namespace WiFiCO2Sensor.Tests
 
         static void Publish(string sensorId, string kind, object body) =>
             Send(HttpMethod.Post, Root + "/topics/airmil2w/" + sensorId + "/" + kind, null, Json(body));
+
+        // Polls the cloud until what holds (at most seconds)
+        public static void Eventually(Func<bool> what, int seconds, string message)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!what())
+            {
+                Assert.True(DateTime.UtcNow < end, message);
+                Thread.Sleep(200);
+            }
+        }
 
         // The firmware version the cloud reports for a sensor (null: offline)
         public string Version(string sensorId) => (string)Get("/version/sensors/" + sensorId)["version"];

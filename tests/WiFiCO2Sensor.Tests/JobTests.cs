@@ -193,7 +193,7 @@ namespace WiFiCO2Sensor.Tests
                 phone.Do("answer Living room");
                 phone.Until("=== SCREEN SensorSettingPage | Living room Settings", 20);
                 Assert.Contains("Sensor name | Living room", phone.Screen);
-                Assert.Equal("Living room", (string)cloud.Sensors()[id]["name"]);
+                Cloud.Eventually(() => (string)cloud.Sensors()[id]["name"] == "Living room", 20, "the new name is not saved");
                 phone.Do("back");
                 phone.Do("menu");
                 phone.Row("Living room");

@@ -51,7 +51,7 @@ namespace WiFiCO2Sensor.Tests
             {
                 ConnectInApMode(phone, "wrong" + RouterPassword);
                 phone.Until("Could not connect the sensor. Reset the sensor and start again.", 150);
-                Assert.Empty(cloud.Sensors());
+                Assert.True(cloud.Sensors().Count == 0, "the account holds a sensor after the failed setup: " + cloud.Sensors());
                 phone.Do("answer OK");
                 Assert.Contains("=== SCREEN AddSensorPage", phone.Screen);
 
