@@ -27,7 +27,16 @@ namespace WiFiCO2Sensor
         /// </summary>
         public List<DataClass.SensorSettings> SensorList { get; private set; } = new List<DataClass.SensorSettings>();
 
-        public string CurrentSensorId { get; set; }
+        private string currentSensorId;
+
+        /// <summary>
+        /// 選ばれていないときはセンサー一覧の先頭
+        /// </summary>
+        public string CurrentSensorId
+        {
+            get { return currentSensorId ?? SensorList.FirstOrDefault()?.sensorId; }
+            set { currentSensorId = value; }
+        }
 
         public DataClass.SensorSettings CurrentSensor
         {

@@ -13,8 +13,8 @@ namespace WiFiCO2Sensor
     }
     protected override bool OnBackButtonPressed()
     {
-      // Replaces the whole root page instead of popping, so this page and its stack are discarded.
-      Xamarin.Forms.Application.Current.MainPage = new MainPage();
+      // Returns the app's one main page to its root, so later reloads still reach the page shown.
+      (Xamarin.Forms.Application.Current as App).PopRoot();
 
       // Returning true marks back as handled, so the platform never runs its default back action.
       return true;

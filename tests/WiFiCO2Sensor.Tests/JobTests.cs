@@ -300,16 +300,24 @@ namespace WiFiCO2Sensor.Tests
         }
 
         [Fact]
-        public void Initialise_RemovesTheSensorFromTheAccount()
+        public void Initialise_RemovesTheSensorFromTheAccount_ShowsTheNextOrTheAddPage()
         {
             var cloud = new Cloud(Cloud.NewAccount("initialise"));
             OnlineSensor(cloud, "Kitchen");
+            var loft = OnlineSensor(cloud, "Loft", 20.5, 50.2, 640);
             using (var phone = SignIn(cloud))
             {
                 phone.Until("850", 20);
                 phone.Do("tap Settings");
                 phone.Select("Reset sensor");
                 Assert.Contains("Reset this sensor? It will be removed from your account.", phone.Screen);
+                phone.Do("answer yes");
+                phone.Until("=== SCREEN SensorDataPage | Loft", 20);
+                phone.Until("640", 20);
+                Assert.Equal(new[] { loft }, cloud.Sensors().Properties().Select(p => p.Name));
+
+                phone.Do("tap Settings");
+                phone.Select("Reset sensor");
                 phone.Do("answer yes");
                 phone.Until("=== SCREEN AddSensorPage", 20);
                 Assert.Empty(cloud.Sensors());
@@ -420,6 +428,15 @@ namespace WiFiCO2Sensor.Tests
                 Assert.Contains("web: https://manual.sensorvendor.example/wfco2/", phone.Screen);
                 phone.Do("back");
                 phone.Until("=== SCREEN SensorDataPage | Kitchen", 20);
+
+                // after Back, a rename still reaches the menu shown
+                phone.Do("tap Settings");
+                phone.Select("Sensor name");
+                phone.Do("answer Pantry");
+                phone.Until("=== SCREEN SensorSettingPage | Pantry Settings", 20);
+                phone.Do("back");
+                phone.Do("menu");
+                phone.Row("Pantry");
             }
         }
 
