@@ -89,10 +89,10 @@ namespace WiFiCO2Sensor
             Sensors = sensors;
             SensorList = sensors.Values.ToList();
 
-            // 現在のセンサーが無くなっていれば先頭のセンサーにする
-            if (CurrentSensorId == null || !sensors.ContainsKey(CurrentSensorId))
+            // 現在のセンサーが無くなっていれば選び直す(先頭のセンサーになる)
+            if (currentSensorId != null && !sensors.ContainsKey(currentSensorId))
             {
-                CurrentSensorId = SensorList.FirstOrDefault()?.sensorId;
+                currentSensorId = null;
             }
         }
 
