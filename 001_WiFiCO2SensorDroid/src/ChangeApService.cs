@@ -31,6 +31,10 @@ namespace WiFiCO2Sensor.Droid
         private class AppNetworkCallback : ConnectivityManager.NetworkCallback
         {
             public CONNECTION_TYPE cType;
+            /// <summary>
+            /// RequestNetworkで要求したネットワークのコールバックか。要求して得たネットワークは指定したSSIDのもの
+            /// </summary>
+            public bool requested;
 
             public override void OnAvailable(Network network)
             {
@@ -39,9 +43,10 @@ namespace WiFiCO2Sensor.Droid
 
                 //接続したネットワークがWi-FiルーターかWi-Fiセンサーか
                 var wifiInfo = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
-                // Only a network whose SSID contains the sensor prefix gets the process bound to
-                // it. Any other network clears the binding and leaves cType unchanged.
-                if (wifiInfo.ConnectionInfo.SSID.Contains("WFCO2_"))
+                // A requested network, or a network whose SSID contains the sensor prefix, gets the
+                // process bound to it, whatever SSID Android 10+ reports for it. Any other network
+                // clears the binding and leaves cType unchanged.
+                if (requested || wifiInfo.ConnectionInfo.SSID.Contains("WFCO2_"))
                 {
                     //通信はWi-Fiセンサー経由で行う
                     manager.BindProcessToNetwork(network);
@@ -112,14 +117,23 @@ namespace WiFiCO2Sensor.Droid
                 WifiConfiguration wc = new WifiConfiguration();
                 // Without the quotes, the SSID would be read as hex digits.
                 wc.Ssid = "\"" + ssidName + "\""; // \"で囲まないと16進数とみなされるとのこと
-                wc.AllowedKeyManagement.Set((int)KeyManagementType.None); // WPA or WPA2 -> Nonw    WEP
+                if (string.IsNullOrEmpty(pass))
+                {
+                    wc.AllowedKeyManagement.Set((int)KeyManagementType.None); // WPA or WPA2 -> Nonw    WEP
+                }
+                else
+                {
+                    // パスフレーズも\"で囲む
+                    wc.PreSharedKey = "\"" + pass + "\"";
+                    wc.AllowedKeyManagement.Set((int)KeyManagementType.WpaPsk);
+                }
                 wc.AllowedProtocols.Set((int)ProtocolType.Rsn); // WPA2  RSN Robust Security Network
                 wc.AllowedAuthAlgorithms.Clear();
                 wc.AllowedPairwiseCiphers.Set((int)PairwiseCipherType.Ccmp); // CCMP AES Counter Cipher Mode
                 wc.AllowedGroupCiphers.Set((int)GroupCipherType.Ccmp);  // WPA    WEP40 WEP104  RSN -> TKIP CCMP
                 wc.AllowedGroupCiphers.Set((int)GroupCipherType.Tkip); // Android 6.xの場合はこちらの方が良いかも
-                // AddNetwork returns -1 when the configuration cannot be added. Then every saved
-                // entry whose SSID contains ssidName is enabled instead.
+                // AddNetwork returns -1 when the configuration cannot be added. Then the saved
+                // entry with this SSID is enabled instead.
                 var ret = wifiInfo.AddNetwork(wc);
                 if (ret != -1)
                 {
@@ -130,7 +144,7 @@ namespace WiFiCO2Sensor.Droid
                 {
                     foreach (WifiConfiguration c in wifiInfo.ConfiguredNetworks)
                     {
-                        if (c.Ssid.Contains(ssidName)) // 設定済みネットワーク(リスト)から、指定されたSSIDを探す
+                        if (c.Ssid == wc.Ssid) // 設定済みネットワーク(リスト)から、指定されたSSIDを探す
                         {
                             wifiInfo.EnableNetwork(c.NetworkId, true);
                         }
@@ -173,7 +187,7 @@ namespace WiFiCO2Sensor.Droid
                                                .AddCapability(NetCapability.Trusted)
                                                .SetNetworkSpecifier(specifier)   //これ大事
                                                .Build();
-                callback = new AppNetworkCallback();
+                callback = new AppNetworkCallback { requested = true };
                 // The callback is kept in a field so removeNetworkInfo and DisconnectNetwork can
                 // unregister it, which releases the requested network.
                 manager.RequestNetwork(request, callback);

@@ -159,17 +159,27 @@ namespace WiFiCO2Sensor
         // ユーザの属性を更新する
         public static async Task<bool> UpdateAttribute(string mail, string gateway)
         {
-            // This client is built without a region argument, unlike the other Cognito clients
-            // here, so it falls back to the SDK's default region resolution.
-            AmazonCognitoIdentityProviderClient provider = new AmazonCognitoIdentityProviderClient(GetCredentials());
-            CognitoUserPool pool = new CognitoUserPool(POOL_ID, CLIENTAPP_ID, provider);
-            CognitoUser user = pool.GetUser(mail);
+            try
+            {
+                // This client is built without a region argument, unlike the other Cognito clients
+                // here, so it falls back to the SDK's default region resolution.
+                AmazonCognitoIdentityProviderClient provider = new AmazonCognitoIdentityProviderClient(GetCredentials());
+                CognitoUserPool pool = new CognitoUserPool(POOL_ID, CLIENTAPP_ID, provider);
+                CognitoUser user = pool.GetUser(mail);
+                // 属性の更新にはサインイン中のセッションが要るので、保持しているトークンを渡す
+                user.SessionTokens = new CognitoUserSession(_tokens.id_token, _tokens.access_token, _tokens.refresh_token, DateTime.UtcNow, _tokens.IdToken.ValidTo);
 
-            Dictionary<string, string> attr = new Dictionary<string, string>
-        {
-            { "custom:IMSI", gateway },
-        };
-            await user.UpdateAttributesAsync(attr);
+                Dictionary<string, string> attr = new Dictionary<string, string>
+            {
+                { "custom:IMSI", gateway },
+            };
+                await user.UpdateAttributesAsync(attr);
+            }
+            catch (Exception e)
+            {
+                ShowException(e);
+                return false;
+            }
 
             return true;
         }
@@ -203,8 +213,17 @@ namespace WiFiCO2Sensor
             catch (UsernameExistsException)
             {
                 // 認証メールを再送する
-                CognitoUser user = GetUser(email);
-                await user.ResendConfirmationCodeAsync();
+                try
+                {
+                    CognitoUser user = GetUser(email);
+                    await user.ResendConfirmationCodeAsync();
+                }
+                catch (Exception e)
+                {
+                    // 確認済みのユーザは再送できない
+                    ShowException(e);
+                    return false;
+                }
             }
             catch (Exception e)
             {
@@ -314,10 +333,18 @@ namespace WiFiCO2Sensor
                 AmazonCognitoIdentityProviderClient provider = new AmazonCognitoIdentityProviderClient(credentials);
                 CognitoUserPool pool = new CognitoUserPool(POOL_ID, CLIENTAPP_ID, provider);
                 // GetUser with no name returns the user pool's current user. The identity-pool
-                // logins are then cleared, so IsLogin turns false.
+                // login and the kept and saved tokens are then removed, so IsLogin turns false and
+                // a restart does not restore the session.
                 CognitoUser user = pool.GetUser();
                 user.SignOut();
                 credentials.ClearCredentials();
+                credentials.RemoveLogin("cognito-idp.ap-northeast-1.amazonaws.com/" + POOL_ID);
+                _tokens = null;
+                token = null;
+                Application.Current.Properties.Remove("Tokens.id_token");
+                Application.Current.Properties.Remove("Tokens.access_token");
+                Application.Current.Properties.Remove("Tokens.refresh_token");
+                Application.Current.SavePropertiesAsync();
             }
             catch (Exception e)
             {
@@ -354,7 +381,8 @@ namespace WiFiCO2Sensor
         public static async Task<string> SendAndReadStringAsync(HttpMethod method, string path, string body = "")
         {
             // GatewayAPI呼出
-            HttpRequestMessage request = new HttpRequestMessage(method, $"{WFCO2HOST}/{StageName}{path}");
+            // WFCO2HOST already ends with the stage name.
+            HttpRequestMessage request = new HttpRequestMessage(method, $"{WFCO2HOST}{path}");
             // With no prior ValidateUser call the token is null, and the header is sent as "Bearer
             // " with nothing after it.
             request.Headers.Add("Authorization", "Bearer " + token);
@@ -515,8 +543,8 @@ namespace WiFiCO2Sensor
                         path = $"{path}?{uri2.Result}";
                     }
 
-                    // Unlike SendAndReadStringAsync, no stage name is inserted here, and the path
-                    // is appended to the host as given.
+                    // As in SendAndReadStringAsync, the path is appended to the host, which already
+                    // ends with the stage name.
                     HttpRequestMessage request = new HttpRequestMessage(method, WFCO2HOST + path);
                     request.Content = content;
 

@@ -29,8 +29,8 @@ namespace WiFiCO2Sensor
             certResponse = _certResponse;
             macaddress = _macaddress;
             originalSsid = _originalSsid;
-            // These handlers are attached on every construction and are never detached in this
-            // class.
+            // These handlers are attached on every construction and again each time the page
+            // appears, and detached when the page is left.
             Connectivity.ConnectivityChanged += OnNetworkConnectivityChanged;
             NetworkChange.NetworkAddressChanged += NetworkChange_NetworkAddressChanged;
             // On either early return, sensroIpAddress stays null and no scan starts, so the
@@ -94,6 +94,23 @@ namespace WiFiCO2Sensor
             // a list was loaded.
             reScanButton.IsEnabled = true;
             BackButton.IsEnabled = true;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // 表示中だけネットワークの変化を受ける(二重に登録しないよう一度外す)
+            Connectivity.ConnectivityChanged -= OnNetworkConnectivityChanged;
+            NetworkChange.NetworkAddressChanged -= NetworkChange_NetworkAddressChanged;
+            Connectivity.ConnectivityChanged += OnNetworkConnectivityChanged;
+            NetworkChange.NetworkAddressChanged += NetworkChange_NetworkAddressChanged;
+        }
+
+        protected override void OnDisappearing()
+        {
+            Connectivity.ConnectivityChanged -= OnNetworkConnectivityChanged;
+            NetworkChange.NetworkAddressChanged -= NetworkChange_NetworkAddressChanged;
+            base.OnDisappearing();
         }
 
         private void OnNetworkConnectivityChanged(object sender, ConnectivityChangedEventArgs args)
@@ -189,8 +206,8 @@ namespace WiFiCO2Sensor
             string passwordToConnect = InputPasswordText.Text;
             try
             {
-                // Any exception from here to the end is shown in the indicator text, and the
-                // indicator stays running.
+                // Any exception from here to the end is shown in the indicator text, then the
+                // indicator stops and an error is shown.
                 await WFEVS.InitializeAirmil2wSensor(macaddress, sensroIpAddress, certResponse);
 
                 // APへの接続要求
@@ -284,6 +301,8 @@ namespace WiFiCO2Sensor
             catch (Exception e)
             {
                 IndicatorText.Text = e.Message;
+                StopIndicator();
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_ERR, WiFiCO2Sensor.Resources.AppResources.STR_UNEXPECTED_ERROR, WiFiCO2Sensor.Resources.AppResources.STR_OK);
             }
 
 
@@ -377,8 +396,8 @@ namespace WiFiCO2Sensor
             } while (iLoop < DETECT_SENSOR_RETRY_COUNT); // 制限回数を超えたら終わる
 
             // After the loop, a non-empty version means the sensor answered, and only then are its
-            // settings posted. A failure inside PostSensorSettings is swallowed, so the caller
-            // still sees success.
+            // settings posted. A failure inside PostSensorSettings returns an empty version, so the
+            // caller sees the registration fail.
             if (!string.IsNullOrEmpty(sensorVersion))
             {
                 try
@@ -397,7 +416,7 @@ namespace WiFiCO2Sensor
                 }
                 catch (Exception)
                 {
-
+                    sensorVersion = "";
                 }
             }
 

@@ -37,7 +37,8 @@ namespace WiFiCO2Sensor
 
         public void PopRoot()
         {
-            flyoutPage.listView.TabIndex = previousIndex;
+            // 選択を外し、同じ項目をもう一度選べるようにする
+            flyoutPage.listView.SelectedItem = null;
             if (flyoutPage.Sensors.Count != 0)
             {
                 Detail = new NavigationPage(new SensorDataPage());

@@ -51,9 +51,23 @@ namespace WiFiCO2Sensor
             resizeImage();
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // 表示中だけネットワークの変化を受ける(二重に登録しないよう一度外す)
+            Xamarin.Essentials.Connectivity.ConnectivityChanged -= OnNetworkConnectivityChanged;
+            Xamarin.Essentials.Connectivity.ConnectivityChanged += OnNetworkConnectivityChanged;
+        }
+
+        protected override void OnDisappearing()
+        {
+            Xamarin.Essentials.Connectivity.ConnectivityChanged -= OnNetworkConnectivityChanged;
+            base.OnDisappearing();
+        }
+
         /// <summary>
-        /// Registered in the constructor and never removed, so this handler can still run after the
-        /// page is left.
+        /// Registered in the constructor and again each time the page appears, and removed when
+        /// the page is left.
         /// </summary>
         private void OnNetworkConnectivityChanged(Object sender, Xamarin.Essentials.ConnectivityChangedEventArgs args)
         {
@@ -150,7 +164,7 @@ namespace WiFiCO2Sensor
             };
             cancelbtn.Clicked += (s, e) =>
             {
-                      scanPage.IsScanning = true;
+                      scanPage.IsScanning = false;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     await Navigation.PopModalAsync();
@@ -180,9 +194,8 @@ namespace WiFiCO2Sensor
             {
                 certResponse = AWSHelper.API.GetCert(macAddr);
 
-                // A missing certificateId makes this test true because null != 0, so only an empty
-                // string goes to the error branch.
-                if (certResponse.certificateId?.Length != 0)
+                // A missing or empty certificateId goes to the error branch.
+                if (!string.IsNullOrEmpty(certResponse.certificateId))
                 {
                     macAddress = macAddr;
 
@@ -204,9 +217,8 @@ namespace WiFiCO2Sensor
                         {//リトライ
                             if (!(await ctrlWifiConnection.ChangeWifiRouterAsync(apName, "")))
                             {
-                                // DispErrorGoTop is not awaited, so the SSID polling below still
-                                // runs after it.
-                                DispErrorGoTop();
+                                await DispErrorGoTop();
+                                return;
                             }
                         }
 
@@ -253,6 +265,11 @@ namespace WiFiCO2Sensor
                             // page.
                             Application.Current.MainPage = new ConnectRouterPage(macAddress, addr, certResponse, originalSsid);
                         }
+                        else
+                        {
+                            // センサーのアクセスポイント以外のネットワークにつながっている
+                            await DisplayAlert(AppResources.STR_ERR, AppResources.STR_SENSOR_CONNECT_SENSOR_ERROR, AppResources.STR_OK);
+                        }
                     }
                     catch (Exception ce)
                     {//通信エラー 
@@ -275,8 +292,8 @@ namespace WiFiCO2Sensor
                 string button = AppResources.STR_OK;
                 await DisplayAlert(AppResources.STR_ERR, mes, button);
             }
-            // This runs on every path, so the overlay is hidden and the buttons are enabled again
-            // even after an error.
+            // This runs on every path but a failed join, which leaves the page, so the overlay is
+            // hidden and the buttons are enabled again even after an error.
             StopIndicator();
 
         }
@@ -320,12 +337,12 @@ namespace WiFiCO2Sensor
         {
             try
             {
-                // The slots are reset to their "empty" sentinels, which UdpReceive tests to tell
-                // the first reply from later ones.
-                macAddressArray[0] = "";
-                sensorIpAddressArray[0] = IPAddress.Parse("0.0.0.0");
+                // The arrays are reset to one slot holding the "empty" sentinel, which UdpReceive
+                // tests to tell the first reply from later ones.
+                macAddressArray = new string[] { "" };
+                sensorIpAddressArray = new IPAddress[] { IPAddress.Parse("0.0.0.0") };
                 // The send socket binds to the same port it broadcasts to. Binding fails if the
-                // port is already taken, and then false is returned.
+                // port is already taken, and then the send socket is closed and false is returned.
                 udpForSend = new UdpClient(PORT_UDP_SEND);
                 udpForSend.EnableBroadcast = true;
                 udpForReceive = new UdpClient(PORT_UDP_RECEIVE);
@@ -335,6 +352,7 @@ namespace WiFiCO2Sensor
             }
             catch
             {
+                udpForSend?.Close();
                 return false;
             }
         }
@@ -467,6 +485,8 @@ namespace WiFiCO2Sensor
             try
             {
                 //受信スレッドを終了
+                // 受信待ちはInterruptでは戻らないので、ソケットを閉じて戻す
+                udpForReceive.Close();
                 rcvThread.Interrupt();
             }
             catch
@@ -509,7 +529,7 @@ namespace WiFiCO2Sensor
             InputMacAddress.IsEnabled = true;
         }
 
-        private async void DispErrorGoTop()
+        private async Task DispErrorGoTop()
         {
             await DisplayAlert(AppResources.STR_ERR, AppResources.STR_UNEXPECTED_ERROR, AppResources.STR_OK);
             await Navigation.PopModalAsync();

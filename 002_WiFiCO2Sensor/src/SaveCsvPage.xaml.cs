@@ -82,7 +82,7 @@ namespace WiFiCO2Sensor
             string startDateString = this.startDatePicker.Date.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'");
             string endDateString = this.endDatePicker.Date.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'");
 
-            async void AsyncCreateCsvFile()
+            async Task AsyncCreateCsvFile()
             {
                 // This call is synchronous, so it blocks the background task until the list of
                 // daily entries is returned.
@@ -127,7 +127,7 @@ namespace WiFiCO2Sensor
                 }
                 File.WriteAllLines(csvFileNameToSendFullPath, filedatalinesWork);
 
-                Device.BeginInvokeOnMainThread(() =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     this.stopIndicator();
                     try
@@ -150,7 +150,7 @@ namespace WiFiCO2Sensor
                             };
                             // Android goes through a platform service registered with
                             // DependencyService instead of the shared Share API.
-                            DependencyService.Get<IShareFile>().RequestAsyncDroid(req);
+                            await DependencyService.Get<IShareFile>().RequestAsyncDroid(req);
                         }
                         else
                         {
@@ -160,20 +160,36 @@ namespace WiFiCO2Sensor
                                 File = new Xamarin.Essentials.ShareFile(csvFileNameToSendFullPath),
                                 PresentationSourceBounds = source
                             };
-                            Xamarin.Essentials.Share.RequestAsync(req);
+                            await Xamarin.Essentials.Share.RequestAsync(req);
                         }
 
                     }
                     catch (Exception ex)
                     {
+                        await DisplayAlert(AppResources.STR_ERR, AppResources.STR_UNEXPECTED_ERROR, AppResources.STR_OK);
                     }
                 });
 
                 return;
             };
             // The work runs on a thread-pool task rather than the UI thread; all UI updates inside
-            // it are routed back through Device.BeginInvokeOnMainThread.
-            Task update = new Task(AsyncCreateCsvFile);
+            // it are routed back through Device.BeginInvokeOnMainThread. A failure stops the
+            // indicator and is shown as an error.
+            Task update = new Task(async () =>
+            {
+                try
+                {
+                    await AsyncCreateCsvFile();
+                }
+                catch (Exception)
+                {
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        this.stopIndicator();
+                        await DisplayAlert(AppResources.STR_ERR, AppResources.STR_UNEXPECTED_ERROR, AppResources.STR_OK);
+                    });
+                }
+            });
             update.Start();
         }
 
@@ -197,13 +213,14 @@ namespace WiFiCO2Sensor
                 if (await AmazonS3Util.DoesS3BucketExistV2Async(m_client, bucketName))
                 {
                     await m_client.DownloadToFilePathAsync(bucketName, csvData.CsvDay, tempFileFullPath, null, default(System.Threading.CancellationToken));
-                    // If the bucket check is false or the download throws, an empty array is
-                    // returned and that day adds no lines to the joined file.
+                    // If the bucket check is false, an empty array is returned and that day adds no
+                    // lines to the joined file. A failed download is passed on to the caller.
                     filedatalines = File.ReadAllLines(tempFileFullPath);
                 }
             }
             catch (Exception ex)
             {
+                throw;
             }
 
             return filedatalines;

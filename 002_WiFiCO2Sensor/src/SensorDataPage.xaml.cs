@@ -134,8 +134,8 @@ namespace WiFiCO2Sensor
         {
             base.OnAppearing();
 
-            // Without internet access the page warns the user and asks the main window to close.
-            // Execution still continues past this block afterwards.
+            // Without internet access the page warns the user, asks the main window to close and
+            // goes no further. So does a failed token refresh.
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                 await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING,
@@ -143,6 +143,7 @@ namespace WiFiCO2Sensor
                      WiFiCO2Sensor.Resources.AppResources.STR_OK);
 
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                return;
             }
 
             try
@@ -158,6 +159,7 @@ namespace WiFiCO2Sensor
                     WiFiCO2Sensor.Resources.AppResources.STR_OK);
 
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                return;
             }
 
             vm.IsBusy = true;

@@ -131,6 +131,7 @@ namespace WiFiCO2Sensor
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Humidity"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("EnvAdvisorStr"));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SensorName"));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("CurrentTempHumidData"));
         }
 
         /// <summary>

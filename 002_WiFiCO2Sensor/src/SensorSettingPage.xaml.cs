@@ -228,10 +228,12 @@ namespace WiFiCO2Sensor
                 // Offline
                 if (response.version == null)
                 {
-                    // This row change runs on the background task, unlike the other list changes,
-                    // which go through the main thread.
-                    var index = sensorMenuItems.IndexOf(new MenuItems() { Key = SENSOR_MENU_INDEX.MENU_FIRMWARE_VERSION });
-                    sensorMenuItems[index].CellDescription = AppResources.STR_SENSOR_OFFLINE;
+                    // Like the other list changes, this row change goes through the main thread.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        var index = sensorMenuItems.IndexOf(new MenuItems() { Key = SENSOR_MENU_INDEX.MENU_FIRMWARE_VERSION });
+                        sensorMenuItems[index].CellDescription = AppResources.STR_SENSOR_OFFLINE;
+                    });
                     return;
                 }
 
@@ -242,6 +244,13 @@ namespace WiFiCO2Sensor
                 DataClass.GetLatestFwVersionResponse latestFwResponse = AWSHelper.API.GetLatestFwVersion(request);
                 latestFirmwareVersion = latestFwResponse.version;
                 latestFirmwareVersionTime = latestFwResponse.versionTime;
+                // The update text is fetched here on the background task, not in the main-thread
+                // callback below.
+                if (latestFirmwareVersionTime > currentFirmwareVersionTime)
+                {
+                    DataClass.GetFwUpdateTextResponse updateResponse = AWSHelper.API.GetFwUpdateText(latestFirmwareVersion);
+                    latestFirmwareUpdateText = updateResponse.updateText;
+                }
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -253,10 +262,6 @@ namespace WiFiCO2Sensor
                     // the sensor's; equal times count as up to date and remove any update row.
                     if (latestFirmwareVersionTime > currentFirmwareVersionTime)
                     {
-                        // This request runs inside the main-thread callback, so the UI waits until
-                        // it returns.
-                        DataClass.GetFwUpdateTextResponse updateResponse = AWSHelper.API.GetFwUpdateText(latestFirmwareVersion);
-                        latestFirmwareUpdateText = updateResponse.updateText;
                         // Guarding on -1 keeps a repeated fetch from inserting a second update
                         // row.
                         if (latestFwIndex == -1)
@@ -323,13 +328,15 @@ namespace WiFiCO2Sensor
                 {
                     DataClass.GetFwVersionResponse response = AWSHelper.API.GetFwVersion(vm.SensorId);
 
-                    // A null version is read as the sensor still being offline or rebooting; the
-                    // first non-null answer is taken as completion, whatever version it reports.
-                    if (response.version != null)
+                    // A null version is read as the sensor still being offline or rebooting, and the
+                    // version it ran before as the update not having started yet; the first other
+                    // answer is taken as completion.
+                    if (response.version != null && response.version != currentFirmwareVersion)
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             isBusyIndicator.IsVisible = false;
+                            indicatorText.Text = AppResources.STR_LOADING;
                             settingList.IsEnabled = true;
                             string complete = AppResources.STR_COMPLETE_UPDATE_FIRMWARE;
                             await DisplayAlert(AppResources.STR_COMPLETE, complete, AppResources.STR_YES);
@@ -343,12 +350,13 @@ namespace WiFiCO2Sensor
                 {
                     // The success path posts to the UI thread before breaking, and this block is
                     // queued after it, so the success handler has already hidden the indicator and
-                    // this failure alert is skipped; it only shows when all 30 polls returned no
-                    // version.
+                    // this failure alert is skipped; it only shows when no poll of the 30 returned a
+                    // new version.
                     if (isBusyIndicator.IsVisible)
                     {
                         string failed = AppResources.STR_FIRMWARE_UPDATE_FAIL;
                         isBusyIndicator.IsVisible = false;
+                        indicatorText.Text = AppResources.STR_LOADING;
                         settingList.IsEnabled = true;
                         await DisplayAlert(AppResources.STR_FAIL, failed, AppResources.STR_YES);
                     }

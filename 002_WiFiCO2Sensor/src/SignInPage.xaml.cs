@@ -33,6 +33,7 @@ namespace WiFiCO2Sensor
             if(Connectivity.NetworkAccess != NetworkAccess.Internet) {
                 await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_WARNING, WiFiCO2Sensor.Resources.AppResources.STR_INVALID_NETWORK, WiFiCO2Sensor.Resources.AppResources.STR_OK);
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                return;
             }
 
             try {
@@ -73,7 +74,7 @@ namespace WiFiCO2Sensor
                 // it.
                 await Browser.OpenAsync(uri, options);
             } catch(Exception e) {
-
+                await DisplayAlert(WiFiCO2Sensor.Resources.AppResources.STR_ERR, WiFiCO2Sensor.Resources.AppResources.STR_UNEXPECTED_ERROR, WiFiCO2Sensor.Resources.AppResources.STR_OK);
             }
         }
     }

@@ -20,8 +20,8 @@ namespace WiFiCO2Sensor
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Subscribes on every appearance and never unsubscribes here, so repeated visits add
-            // duplicate handlers.
+            // Subscribes on every appearance; OnDisappearing unsubscribes, so one handler is
+            // attached while the page is shown.
             Connectivity.ConnectivityChanged += this.Connectivity_ConnectivityChanged;
         }
 
@@ -50,6 +50,7 @@ namespace WiFiCO2Sensor
                 LogUtils.I(eventCode + "(" + eventCode.GetCodeString() + ") occurred.");
                 this.isWarningPopup = false;
             }
+            Connectivity.ConnectivityChanged -= this.Connectivity_ConnectivityChanged;
             base.OnDisappearing();
         }
     }

@@ -147,6 +147,7 @@ namespace WiFiCO2Sensor {
                 return true;
             }
             catch {
+                udpForSend?.Close();
                 return false;
             }
         }
@@ -235,6 +236,10 @@ namespace WiFiCO2Sensor {
                         }
                     }
                 }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.TimedOut) {
+                    // Keep waiting for replies after a receive timeout; closing the socket ends the thread.
+                    continue;
+                }
                 catch (Exception e) {
                     string msg = e.Message;
                     break;
@@ -269,6 +274,7 @@ namespace WiFiCO2Sensor {
 
         public void UdpStop_receive() {
             try {
+                udpForReceive.Close(); // A blocked Receive does not wake on Interrupt; closing the socket ends it.
                 rcvThread.Interrupt();
             }
             catch (Exception e) {
@@ -376,7 +382,7 @@ namespace WiFiCO2Sensor {
                     break;
                 }
 
-                byte[] responseBytes = ms.GetBuffer();
+                byte[] responseBytes = ms.ToArray();
 
                 ms?.Close();
                 tcpStream?.Close();
@@ -481,7 +487,7 @@ namespace WiFiCO2Sensor {
                     sendMessage[0] = BitConverter.GetBytes(CMD_GET_FW_VERSION)[0];
                     break;
                 case WFEVS.CMD_SET_CLIENT:
-                    sendMessage[0] = BitConverter.GetBytes(CMD_GET_FW_VERSION)[0];
+                    sendMessage[0] = BitConverter.GetBytes(CMD_SET_CLIENT)[0];
                     break;
                 case WFEVS.CMD_FACTORY_RESET:
                     sendMessage[0] = BitConverter.GetBytes(CMD_FACTORY_RESET)[0];
@@ -660,7 +666,7 @@ namespace WiFiCO2Sensor {
                 if (macAddressArray != null) {
                     indexCount = 0;
                     foreach (string mac in macAddressArray) {
-                        if (mac.Equals(targetMacAddress.ToLower())) {
+                        if (targetMacAddress.ToLower().Equals(mac)) {
                             bFound = true;
                             break;
                         }

@@ -35,10 +35,16 @@ namespace Amazon.CognitoIdentity
             lock (logins) logins[providerName] = token;
         }
 
-        // Forgets the logins, so the next identity is an unauthenticated one.
+        // Only makes the next request fetch credentials anew; these are derived on each request, so nothing is kept
+        // to forget. The logins stay.
         public void ClearCredentials()
         {
-            lock (logins) logins.Clear();
+        }
+
+        // Forgets one provider's login; without logins the identity is an unauthenticated one.
+        public void RemoveLogin(string providerName)
+        {
+            lock (logins) logins.Remove(providerName);
         }
 
         public Task<string> GetIdentityIdAsync()

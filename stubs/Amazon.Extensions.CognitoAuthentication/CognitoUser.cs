@@ -48,12 +48,25 @@ namespace Amazon.Extensions.CognitoAuthentication
         public AuthenticationResultType AuthenticationResult { get; set; }
     }
 
+    // The tokens of a signed-in user's session; valid until their expiration time.
+    public class CognitoUserSession
+    {
+        internal readonly DateTime ExpirationTime;
+
+        public CognitoUserSession(string idToken, string accessToken, string refreshToken, DateTime issuedTime, DateTime expirationTime)
+        {
+            ExpirationTime = expirationTime;
+        }
+    }
+
     public class CognitoUser
     {
         static readonly byte[] signingKey = Guid.NewGuid().ToByteArray();
         readonly string userID;
         readonly string clientID;
         readonly CognitoUserPool pool;
+
+        public CognitoUserSession SessionTokens { get; set; }
 
         public CognitoUser(string userID, string clientID, CognitoUserPool pool, AmazonCognitoIdentityProviderClient provider, string clientSecret, string username)
         {
@@ -98,11 +111,16 @@ namespace Amazon.Extensions.CognitoAuthentication
             return Task.FromResult(new GetUserResponse());
         }
 
+        // Needs a valid session on this object, as a user taken from the pool by name has none of its own.
         public Task UpdateAttributesAsync(IDictionary<string, string> attributes)
         {
+            if (SessionTokens == null || SessionTokens.ExpirationTime <= DateTime.UtcNow)
+            {
+                throw new AmazonServiceException("User is not authenticated.");
+            }
             lock (UserPool.Users)
             {
-                UserPool.User user = SignedInUser();
+                UserPool.User user = UserPool.Find(userID);
                 foreach (var a in attributes)
                 {
                     user.Attributes[a.Key] = a.Value;

@@ -2,7 +2,7 @@
 // CSV files, SNS push endpoints, IoT publish) as the app and the sensor stand-in use it. One HTTP server holding
 // everything in memory; every answer is computed from what it holds. Settings: CLOUD_LISTEN (http://10.23.0.1:8080),
 // CLOUD_ONLINE_SECONDS (300: a sensor that published within this long is online), CLOUD_UPDATE_SECONDS (5: a firmware
-// update keeps the sensor offline this long).
+// update keeps the sensor offline this long, after 2 s still on its old version).
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
@@ -221,7 +221,8 @@ api.MapGet("/version/sensors/{id}", (string id) =>
             return Fail(404, "No such sensor");
         }
         bool on = db.Online(s);
-        return Results.Json(new { errorCode = Ok, message = "OK", version = on ? s.Version : null, versionTime = on ? Store.VersionTime(s.Version) : 0 });
+        string version = Store.RunningVersion(s);
+        return Results.Json(new { errorCode = Ok, message = "OK", version = on ? version : null, versionTime = on ? Store.VersionTime(version) : 0 });
     }
 });
 api.MapGet("/version/sensors", (string model) =>

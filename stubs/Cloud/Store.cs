@@ -17,8 +17,8 @@ public record Reading(DateTime At, double Temperature, double Humidity, int Co2)
 
 public class Sensor
 {
-    public string Id, Mac, CertificateId, CertificatePem, PrivateKey, Version, PendingUpdate;
-    public DateTime LastSeen, OfflineUntil;
+    public string Id, Mac, CertificateId, CertificatePem, PrivateKey, Version, PendingUpdate, PreviousVersion;
+    public DateTime LastSeen, OfflineFrom, OfflineUntil;
     public SortedList<DateTime, Reading> Readings = new();
 }
 
@@ -80,13 +80,20 @@ public class Store(int onlineSeconds, int updateSeconds)
     }
 
     public bool Online(Sensor s) =>
-        s.LastSeen != default && (DateTime.UtcNow - s.LastSeen).TotalSeconds <= onlineSeconds && DateTime.UtcNow >= s.OfflineUntil;
+        s.LastSeen != default && (DateTime.UtcNow - s.LastSeen).TotalSeconds <= onlineSeconds
+        && (DateTime.UtcNow < s.OfflineFrom || DateTime.UtcNow >= s.OfflineUntil);
 
-    // The sensor reboots into the latest firmware: offline for a while, and told of the update when it next publishes.
+    // The version the sensor runs now: the one before an update until it reboots
+    public static string RunningVersion(Sensor s) => DateTime.UtcNow < s.OfflineFrom ? s.PreviousVersion : s.Version;
+
+    // The sensor fetches the latest firmware for 2 s, still online on its old version, then reboots into it: offline for
+    // a while, and told of the update when it next publishes.
     public void StartUpdate(Sensor s)
     {
+        s.PreviousVersion = s.Version;
         s.Version = s.PendingUpdate = Firmware[^1].version;
-        s.OfflineUntil = DateTime.UtcNow.AddSeconds(updateSeconds);
+        s.OfflineFrom = DateTime.UtcNow.AddSeconds(2);
+        s.OfflineUntil = s.OfflineFrom.AddSeconds(updateSeconds);
     }
 
     public Sensor SensorOfId(string id) => Sensors.TryGetValue(id, out var s) ? s : Sensors[id] = new Sensor { Id = id };

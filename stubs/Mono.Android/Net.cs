@@ -322,7 +322,8 @@ namespace Android.Net.Wifi
             }
         }
 
-        // Joins a saved open configuration when the phone can see that open network
+        // Joins a saved configuration when the phone can see that network: an open one, or one whose quoted WPA
+        // passphrase is the network's password
         public bool EnableNetwork(int netId, bool attemptConnect)
         {
             WifiConfiguration config;
@@ -335,7 +336,9 @@ namespace Android.Net.Wifi
                 return false;
             }
             var ssid = config.Ssid.Substring(1, config.Ssid.Length - 2);
-            if (attemptConnect && Radio.Password(ssid) == "" && config.AllowedKeyManagement.Get((int)KeyManagementType.None))
+            var password = Radio.Password(ssid);
+            if (attemptConnect && (password == "" && config.AllowedKeyManagement.Get((int)KeyManagementType.None)
+                || password != null && config.PreSharedKey == "\"" + password + "\"" && config.AllowedKeyManagement.Get((int)KeyManagementType.WpaPsk)))
             {
                 Radio.Join(ssid);
             }
@@ -359,6 +362,7 @@ namespace Android.Net.Wifi
     public class WifiConfiguration : Java.Lang.Object
     {
         public string Ssid { get; set; }
+        public string PreSharedKey { get; set; }
         public int NetworkId { get; internal set; }
         public Java.Util.BitSet AllowedKeyManagement { get; } = new Java.Util.BitSet();
         public Java.Util.BitSet AllowedProtocols { get; } = new Java.Util.BitSet();
@@ -370,6 +374,7 @@ namespace Android.Net.Wifi
     public enum KeyManagementType
     {
         None = 0,
+        WpaPsk = 1,
     }
 
     public enum ProtocolType

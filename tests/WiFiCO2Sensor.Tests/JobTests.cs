@@ -96,6 +96,21 @@ namespace WiFiCO2Sensor.Tests
                 phone.Until("850", 20);
                 Assert.Contains("=== SCREEN SensorDataPage | Kitchen", phone.Screen);
             }
+
+            // without sensors, Back from an entry returns to the add page, and the same entry opens again
+            using (var phone = SignIn(new Cloud(Cloud.NewAccount("flyoutempty"))))
+            {
+                phone.Until("=== SCREEN AddSensorPage", 20);
+                phone.Do("answer OK");
+                phone.Do("menu");
+                phone.Select("App settings");
+                phone.Do("back");
+                phone.Until("=== SCREEN AddSensorPage", 20);
+                phone.Do("answer OK");
+                phone.Do("menu");
+                phone.Select("App settings");
+                Assert.Contains("=== SCREEN AppSettingPage | App settings", phone.Screen);
+            }
         }
 
         [Fact]
@@ -242,7 +257,7 @@ namespace WiFiCO2Sensor.Tests
             Cloud.Reading(id, today.AddDays(-3).AddHours(9), 21.7, 41.0, 520);
             Cloud.Reading(id, today.AddDays(-2).AddHours(8), 22.5, 42.5, 700);
             Cloud.Reading(id, today.AddDays(-2).AddHours(9), 22.7, 43.0, 720);
-            cloud.AddSensor("Garage", null);
+            var garage = cloud.AddSensor("Garage", null);
             using (var phone = SignIn(cloud))
             {
                 phone.Until("720", 20);
@@ -273,6 +288,12 @@ namespace WiFiCO2Sensor.Tests
                 phone.Select("Save CSV");
                 phone.Do("tap Save daily data");
                 phone.Until("There is no data for this period.", 20);
+
+                // the sensor is removed from the account meanwhile: the export fails with an error
+                phone.Do("answer OK");
+                cloud.Delete("/sensors/" + garage);
+                phone.Do("tap Save daily data");
+                phone.Until("An error occurred. Please start again.", 20);
             }
         }
 

@@ -103,7 +103,14 @@ namespace WiFiCO2Sensor.Tests
             }
             using (var phone = SignInWithoutSensors(cloud, "PHONE_SDK=29", "PHONE_WIFI=OtherNetwork:otherpass"))
             {
+                // a code that is no MAC address gets no certificate, and the setup stops there
                 phone.Do("tap Add a new sensor");
+                phone.Do("tap QrReadButton");
+                phone.Do("scan zzzzzzzzzzzz");
+                phone.Do("answer yes");
+                phone.Until("Could not reach the server. Check the network and start again.", 20);
+                phone.Do("answer OK");
+
                 phone.Do("tap QrReadButton");
                 phone.Do("scan " + MacA);
                 phone.Do("answer yes");
