@@ -273,24 +273,18 @@ namespace WiFiCO2Sensor
                     }
                     catch (Exception ce)
                     {//通信エラー 
-                        string mes = AppResources.STR_UNEXPECTED_ERROR;
-                        string button = AppResources.STR_OK;
-                        await DisplayAlert(AppResources.STR_ERR, mes, button);
+                        await DisplayAlert(AppResources.STR_ERR, AppResources.STR_UNEXPECTED_ERROR, AppResources.STR_OK);
                     }
                 }
                 else
                 {
-                    string mes = AppResources.INVALID_NETWORK_RESTART;
-                    string button = AppResources.STR_OK;
-                    await DisplayAlert(AppResources.STR_ERR, mes, button);
+                    await DisplayAlert(AppResources.STR_ERR, AppResources.INVALID_NETWORK_RESTART, AppResources.STR_OK);
 
                 }
             }
             else
             {
-                string mes = AppResources.STR_ENTER_MACADDRESS_ALPHABET;
-                string button = AppResources.STR_OK;
-                await DisplayAlert(AppResources.STR_ERR, mes, button);
+                await DisplayAlert(AppResources.STR_ERR, AppResources.STR_ENTER_MACADDRESS_ALPHABET, AppResources.STR_OK);
             }
             // This runs on every path but a failed join, which leaves the page, so the overlay is
             // hidden and the buttons are enabled again even after an error.
@@ -365,8 +359,7 @@ namespace WiFiCO2Sensor
             try
             {
                 // 送信先の指定
-                IPAddress broadcast = IPAddress.Broadcast;
-                IPEndPoint ipEnd = new IPEndPoint(broadcast, PORT_UDP_SEND);
+                IPEndPoint ipEnd = new IPEndPoint(IPAddress.Broadcast, PORT_UDP_SEND);
                 //メッセージの送信
                 udpForSend.Send(sendBytes, sendBytes.Length, ipEnd);
             }
@@ -398,7 +391,7 @@ namespace WiFiCO2Sensor
                     {
                         // Byte 3 equal to 30 marks a sensor reply. Other packets are still stored
                         // in rcvMsg but not recorded as sensors.
-                        if (rcvBytes[3].Equals((byte)30))
+                        if (rcvBytes[3].Equals(WFEVS.CMD_GET_MAC_ADDRESS_WIFI_INFORMATION))
                         {
                             // Addresses are appended on every reply, so duplicates from repeated
                             // replies are kept.
@@ -408,8 +401,7 @@ namespace WiFiCO2Sensor
                             }
                             else
                             {
-                                int size = sensorIpAddressArray.Length;
-                                Array.Resize(ref sensorIpAddressArray, size + 1);
+                                Array.Resize(ref sensorIpAddressArray, sensorIpAddressArray.Length + 1);
                                 Interlocked.Exchange(ref sensorIpAddressArray[sensorIpAddressArray.Length - 1], remoteEP.Address);
                             }
 

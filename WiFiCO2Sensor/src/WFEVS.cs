@@ -219,7 +219,7 @@ namespace WiFiCO2Sensor {
                     // Local.
                     Interlocked.Exchange(ref rcvMsg, receivedBytes);
                     IPAddress[] sensorIpAddresses = sensorIpAddressArray;
-                    if (receivedBytes != null && receivedBytes.Length >= 11 && receivedBytes[3].Equals((byte)0x1E)) {
+                    if (receivedBytes != null && receivedBytes.Length >= 11 && receivedBytes[3].Equals(CMD_GET_MAC_ADDRESS_WIFI_INFORMATION)) {
                         if (sensorIpAddresses.Length == 1 && sensorIpAddresses[0].Equals(IPAddress.Parse("0.0.0.0"))) {
                             Interlocked.Exchange(ref sensorIpAddressArray[0], ipEndPoint.Address);
                         }
@@ -477,8 +477,8 @@ namespace WiFiCO2Sensor {
         public byte[] CreatePayload(int command) {
             byte[] sendMessage = new byte[1];
             switch (command) {
-                case 0x1E:
-                    sendMessage[0] = BitConverter.GetBytes((short)0x1E)[0];
+                case CMD_GET_MAC_ADDRESS_WIFI_INFORMATION:
+                    sendMessage[0] = BitConverter.GetBytes((short)CMD_GET_MAC_ADDRESS_WIFI_INFORMATION)[0];
                     break;
                 case WFEVS.CMD_GET_WIFI_SCAN_RESULT:
                     sendMessage[0] = BitConverter.GetBytes(CMD_GET_WIFI_SCAN_RESULT)[0];
@@ -493,7 +493,7 @@ namespace WiFiCO2Sensor {
                     sendMessage[0] = BitConverter.GetBytes(CMD_FACTORY_RESET)[0];
                     break;
                 default:
-                    sendMessage = BitConverter.GetBytes((short)0x1E);
+                    sendMessage = BitConverter.GetBytes((short)CMD_GET_MAC_ADDRESS_WIFI_INFORMATION);
                     break;
             }
             return sendMessage;
@@ -597,13 +597,13 @@ namespace WiFiCO2Sensor {
         // Command to configure NTP server.
         public static byte[] TimeUrlSetCmd(string timeUrl, int timeout) {
             byte[] urlBytes = Encoding.ASCII.GetBytes(timeUrl);
-            byte urlLengthLo = BitConverter.GetBytes((urlBytes.Length >> 8) & 0xFF)[0];
-            byte urlLengthHi = BitConverter.GetBytes(urlBytes.Length & 0xFF)[0];
+            byte urlLengthHi = BitConverter.GetBytes((urlBytes.Length >> 8) & 0xFF)[0];
+            byte urlLengthLo = BitConverter.GetBytes(urlBytes.Length & 0xFF)[0];
             byte[] payload = new byte[urlBytes.Length + 4];
             payload[0] = CMD_SET_INTERNET_TIME;    // CMD_SET_INTERNET_TIME
             payload[1] = (byte)timeout;
-            payload[2] = urlLengthLo;
-            payload[3] = urlLengthHi;
+            payload[2] = urlLengthHi;
+            payload[3] = urlLengthLo;
             Array.Copy(urlBytes, 0, payload, 4, urlBytes.Length);
             return SetPayloadToCommand(payload);
         }
@@ -703,7 +703,7 @@ namespace WiFiCO2Sensor {
             WFEVS wfevs = new WFEVS();
             byte[] timeUrlSetCommand = WFEVS.TimeUrlSetCmd(INTERNET_TIME_URL, 10);
             byte[] atsCommand = WFEVS.CreateSetCertCmd(WFEVS.TLS_STRING_ATS, 1);
-            byte[] rootCACommand = WFEVS.CreateSetCertCmd(certResponse.certificatePem, 2);
+            byte[] deviceCertCommand = WFEVS.CreateSetCertCmd(certResponse.certificatePem, 2);
             byte[] privateKeyCommand = WFEVS.CreateSetCertCmd(certResponse.privateKey, 3);
             // User ID is the same as the sensor ID.
             string userIdAndSensorId = certResponse.sensorId;  
@@ -715,7 +715,7 @@ namespace WiFiCO2Sensor {
             byte[][] commandArray = new byte[][]{
                     timeUrlSetCommand,
                     atsCommand,
-                    rootCACommand,
+                    deviceCertCommand,
                     privateKeyCommand,
                     subTopicCommand,
                     pubTopicCommand,
