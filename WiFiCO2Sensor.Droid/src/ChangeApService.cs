@@ -42,11 +42,11 @@ namespace WiFiCO2Sensor.Droid
                 ConnectivityManager manager = Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService) as ConnectivityManager;
 
                 //接続したネットワークがWi-FiルーターかWi-Fiセンサーか
-                var wifiInfo = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
+                var wifiManager = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
                 // A requested network, or a network whose SSID contains the sensor prefix, gets the
                 // process bound to it, whatever SSID Android 10+ reports for it. Any other network
                 // clears the binding and leaves cType unchanged.
-                if (requested || wifiInfo.ConnectionInfo.SSID.Contains("WFCO2_"))
+                if (requested || wifiManager.ConnectionInfo.SSID.Contains("WFCO2_"))
                 {
                     //通信はWi-Fiセンサー経由で行う
                     manager.BindProcessToNetwork(network);
@@ -112,7 +112,7 @@ namespace WiFiCO2Sensor.Droid
                 // This is a default-network callback, so success is only seen once the sensor's
                 // network becomes the default.
                 manager.RegisterDefaultNetworkCallback(callback);
-                var wifiInfo = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
+                var wifiManager = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
 
                 WifiConfiguration wc = new WifiConfiguration();
                 // Without the quotes, the SSID would be read as hex digits.
@@ -134,19 +134,19 @@ namespace WiFiCO2Sensor.Droid
                 wc.AllowedGroupCiphers.Set((int)GroupCipherType.Tkip); // Android 6.xの場合はこちらの方が良いかも
                 // AddNetwork returns -1 when the configuration cannot be added. Then the saved
                 // entry with this SSID is enabled instead.
-                var ret = wifiInfo.AddNetwork(wc);
+                var ret = wifiManager.AddNetwork(wc);
                 if (ret != -1)
                 {
                     neworkId = ret;
-                    wifiInfo.EnableNetwork(ret, true);
+                    wifiManager.EnableNetwork(ret, true);
                 }
                 else // 既に登録済み
                 {
-                    foreach (WifiConfiguration c in wifiInfo.ConfiguredNetworks)
+                    foreach (WifiConfiguration c in wifiManager.ConfiguredNetworks)
                     {
                         if (c.Ssid == wc.Ssid) // 設定済みネットワーク(リスト)から、指定されたSSIDを探す
                         {
-                            wifiInfo.EnableNetwork(c.NetworkId, true);
+                            wifiManager.EnableNetwork(c.NetworkId, true);
                         }
                     }
                 }
@@ -213,8 +213,8 @@ namespace WiFiCO2Sensor.Droid
         /// <returns>Wi-FiのSSID</returns>
         public string GetSSID()
         {
-            WifiManager wifiInfo = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
-            return wifiInfo.ConnectionInfo.SSID;
+            WifiManager wifiManager = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
+            return wifiManager.ConnectionInfo.SSID;
         }
 
         /// <summary>
@@ -242,8 +242,8 @@ namespace WiFiCO2Sensor.Droid
             // request and binding is what drops the sensor network.
             if ((int)Build.VERSION.SdkInt < 29) //Android ver10以下
             {
-                var wifiInfo = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
-                return wifiInfo.Disconnect();
+                var wifiManager = (WifiManager)Android.App.Application.Context.GetSystemService(Context.WifiService);
+                return wifiManager.Disconnect();
             }
             else
             {

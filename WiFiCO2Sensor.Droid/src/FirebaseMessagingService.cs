@@ -25,8 +25,8 @@ namespace WiFiCO2Sensor.Droid
         public override void OnMessageReceived(RemoteMessage message)
         {
             Log.Debug(TAG, "OnMessageReceived/From: " + message.From);
-            string tempVal = "";
-            string title = "";
+            string alertTitle = "";
+            string alertText = "";
             //Dataが入っていない場合は通知を行わない
             foreach (var data in message.Data)
             {
@@ -35,26 +35,26 @@ namespace WiFiCO2Sensor.Droid
 
                 if (key == "message")
                 {
-                    title = value;
+                    alertText = value;
                 }
             }
 
             // The suffix picks the alert kind. For example "Room1_CO2" becomes the title "CO2アラート"
             // with the text "Room1". Only the suffix itself is removed, so "Room2_CO2" keeps "Room2".
             // A value with neither suffix is shown with an empty title.
-            if (!string.IsNullOrEmpty(title))
+            if (!string.IsNullOrEmpty(alertText))
             {
-                if (title.EndsWith("_CO2"))
+                if (alertText.EndsWith("_CO2"))
                 {
-                    title = title.Substring(0, title.Length - "_CO2".Length);
-                    tempVal = "CO2アラート";
+                    alertText = alertText.Substring(0, alertText.Length - "_CO2".Length);
+                    alertTitle = "CO2アラート";
                 }
-                else if (title.EndsWith("_TEMP"))
+                else if (alertText.EndsWith("_TEMP"))
                 {
-                    title = title.Substring(0, title.Length - "_TEMP".Length);
-                    tempVal = "温度アラート";
+                    alertText = alertText.Substring(0, alertText.Length - "_TEMP".Length);
+                    alertTitle = "温度アラート";
                 }
-                ShowNotification(tempVal, title);
+                ShowNotification(alertTitle, alertText);
 
             }
         }
@@ -66,9 +66,8 @@ namespace WiFiCO2Sensor.Droid
             // Request code 0 with OneShot, so the intent can be sent only once.
             var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
 
-            var text = new Android.App.Notification.BigTextStyle();
-            var val = contentText;
-            text.BigText(val);
+            var bigTextStyle = new Android.App.Notification.BigTextStyle();
+            bigTextStyle.BigText(contentText);
 
             var notificationBuilder = new Notification.Builder(this, CHANNEL_ID)
                 .SetContentTitle(contentTitle)
@@ -77,7 +76,7 @@ namespace WiFiCO2Sensor.Droid
                 .SetDefaults(NotificationDefaults.Vibrate | NotificationDefaults.Sound)
                 .SetSmallIcon(Resource.Drawable.notification_icon)
                 .SetAutoCancel(true)
-                .SetStyle(text)
+                .SetStyle(bigTextStyle)
                 .SetColor(Android.Graphics.Color.Rgb(0x66, 0x99, 0xFF));
             //SetSmallIcon:通知エリアに表示されるアイコン
 
@@ -129,7 +128,7 @@ namespace WiFiCO2Sensor.Droid
             try
             {
                 AWSHelper.IsInternetAccess();
-                Uty.SendRegistrationToServer((deviceToken));
+                Uty.SendRegistrationToServer(deviceToken);
             }
             catch (Exception ex)
             {

@@ -24,10 +24,10 @@ namespace WiFiCO2Sensor.Droid
         public CultureInfo GetCurrentCultureInfo()
         {
             var netLanguage = "en";
-            var Default = Java.Util.Locale.Default;
+            var androidLocale = Java.Util.Locale.Default;
             // The Java locale form "en_US" becomes "en-US", then codes that .NET names differently
             // are replaced.
-            netLanguage = AndroidToDotnetLanguage(Default.ToString().Replace("_", "-"));
+            netLanguage = AndroidToDotnetLanguage(androidLocale.ToString().Replace("_", "-"));
 
             CultureInfo ci = null;
             try
