@@ -208,7 +208,7 @@ namespace WiFiCO2Sensor
                     };
                     req.UserAttributes.Add(attr);
                 }
-                SignUpResponse rep = await provider.SignUpAsync(req);
+                await provider.SignUpAsync(req);
             }
             catch (UsernameExistsException)
             {
@@ -247,7 +247,7 @@ namespace WiFiCO2Sensor
                     ClientId = CLIENTAPP_ID
                 };
 
-                ConfirmSignUpResponse rep = await provider.ConfirmSignUpAsync(req);
+                await provider.ConfirmSignUpAsync(req);
             }
             catch (Exception e)
             {
@@ -314,8 +314,8 @@ namespace WiFiCO2Sensor
                 // fetched, so the ID resolves to this user rather than to an unauthenticated
                 // identity.
                 credentials.AddLogin("cognito-idp.ap-northeast-1.amazonaws.com/" + POOL_ID, idToken);
-                var id = await credentials.GetIdentityIdAsync();
-                var ret = await user.GetUserDetailsAsync();
+                await credentials.GetIdentityIdAsync();
+                await user.GetUserDetailsAsync();
 
             }
             catch (Exception e)
@@ -411,9 +411,9 @@ namespace WiFiCO2Sensor
         // パラメータからトークンを取得する
         public static Tokens GetTokensByCode(string code)
         {
-            using (HttpClient wc = new HttpClient())
+            using (HttpClient hc = new HttpClient())
             {
-                var d = new Dictionary<string, string>
+                var form = new Dictionary<string, string>
                 {
                     {"client_id", CLIENTAPP_ID},
                     {"client_secret", CLIENTAPP_SECLET},
@@ -422,21 +422,21 @@ namespace WiFiCO2Sensor
                     {"code", code},
                 };
 
-                FormUrlEncodedContent content = new FormUrlEncodedContent(d);
-                var ret = wc.PostAsync(URI_COGNITO_SNS_TOKEN, content);
+                FormUrlEncodedContent content = new FormUrlEncodedContent(form);
+                var postTask = hc.PostAsync(URI_COGNITO_SNS_TOKEN, content);
                 // The token exchange runs synchronously, so _tokens and the saved properties are
                 // already updated when the redirect handler continues. The authorization code is
                 // single-use, so it must be exchanged once, right after it arrives.
-                ret.Wait();  // 非同期処理のため(code受領後即メソッドに来るため)waitする
-                var retstr = ret.Result.Content.ReadAsStringAsync();
-                retstr.Wait();
+                postTask.Wait();  // 非同期処理のため(code受領後即メソッドに来るため)waitする
+                var readTask = postTask.Result.Content.ReadAsStringAsync();
+                readTask.Wait();
                 var opt = new JsonSerializerOptions
                 {
                     Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
                 };
                 // Token response fields are mapped by the exact property names of Tokens, since no
                 // naming policy is set.
-                _tokens = JsonSerializer.Deserialize<Tokens>(retstr.Result, opt);
+                _tokens = JsonSerializer.Deserialize<Tokens>(readTask.Result, opt);
                 SaveTokens();
                 return _tokens;
             }
@@ -447,7 +447,7 @@ namespace WiFiCO2Sensor
         {
             using (WebClient wc = new WebClient())
             {
-                var d = new System.Collections.Specialized.NameValueCollection
+                var form = new System.Collections.Specialized.NameValueCollection
                 {
                     {"client_id", CLIENTAPP_ID},
                     {"client_secret", CLIENTAPP_SECLET},
@@ -456,9 +456,9 @@ namespace WiFiCO2Sensor
                     {"refresh_token", _tokens.refresh_token },
                 };
 
-                byte[] ret = wc.UploadValues(URI_COGNITO_SNS_TOKEN, d);
+                byte[] responseBytes = wc.UploadValues(URI_COGNITO_SNS_TOKEN, form);
                 wc.Dispose();
-                var retstr = Encoding.UTF8.GetString(ret);
+                var responseJson = Encoding.UTF8.GetString(responseBytes);
                 var opt = new JsonSerializerOptions
                 {
                     Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
@@ -467,7 +467,7 @@ namespace WiFiCO2Sensor
                 // refresh token is kept here and put back afterwards. Saving the parsed object
                 // alone would lose the only way to refresh again.
                 var refresh_token = _tokens.refresh_token; // リフレッシュトークンは上書きしない
-                _tokens = JsonSerializer.Deserialize<Tokens>(retstr, opt);
+                _tokens = JsonSerializer.Deserialize<Tokens>(responseJson, opt);
                 // This must run before SaveTokens, so that the persisted properties keep a usable
                 // refresh token.
                 _tokens.refresh_token = refresh_token;
@@ -538,9 +538,9 @@ namespace WiFiCO2Sensor
                         // The query is form-encoded, so spaces become "+" and reserved characters
                         // are percent-escaped. For example, start=2024 end=a b gives
                         // "?start=2024&end=a+b". An empty or null dictionary adds no "?".
-                        var uri2 = new FormUrlEncodedContent(query).ReadAsStringAsync();
-                        uri2.Wait();
-                        path = $"{path}?{uri2.Result}";
+                        var queryTask = new FormUrlEncodedContent(query).ReadAsStringAsync();
+                        queryTask.Wait();
+                        path = $"{path}?{queryTask.Result}";
                     }
 
                     // As in SendAndReadStringAsync, the path is appended to the host, which already
@@ -600,8 +600,8 @@ namespace WiFiCO2Sensor
                 }
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
@@ -610,8 +610,7 @@ namespace WiFiCO2Sensor
                 };
                 // The body is deserialized as-is. An error body that does not match the response
                 // type gives default or null fields, or a JsonException if the text is not JSON.
-                DataClass.GetSensorDataDayResponse retdata = JsonSerializer.Deserialize<DataClass.GetSensorDataDayResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetSensorDataDayResponse>(readTask.Result, options);
             }
             // ====
             public static DataClass.GetCsvDataDayResponse GetCsvDataDay(string sensorId, string start, string end)
@@ -628,16 +627,15 @@ namespace WiFiCO2Sensor
                 }
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetCsvDataDayResponse retdata = JsonSerializer.Deserialize<DataClass.GetCsvDataDayResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetCsvDataDayResponse>(readTask.Result, options);
             }
 
             // ====
@@ -650,16 +648,15 @@ namespace WiFiCO2Sensor
                 };
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetSensorDataNowResponse retdata = JsonSerializer.Deserialize<DataClass.GetSensorDataNowResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetSensorDataNowResponse>(readTask.Result, options);
             }
             // ====
             public static DataClass.GetSensorsResponse GetSensors()
@@ -667,16 +664,15 @@ namespace WiFiCO2Sensor
                 var path = "/sensors";
                 var resp = GetApiRequest(path, null);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetSensorsResponse retdata = JsonSerializer.Deserialize<DataClass.GetSensorsResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetSensorsResponse>(readTask.Result, options);
             }
 
             // ====
@@ -687,16 +683,15 @@ namespace WiFiCO2Sensor
 
                 var resp = PostApiRequest(path, body);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
             // ====
@@ -710,16 +705,15 @@ namespace WiFiCO2Sensor
 
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetCertResponse retdata = JsonSerializer.Deserialize<DataClass.GetCertResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetCertResponse>(readTask.Result, options);
             }
 
             // ====
@@ -730,16 +724,15 @@ namespace WiFiCO2Sensor
 
                 var resp = DeleteApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
             // ====
@@ -750,16 +743,15 @@ namespace WiFiCO2Sensor
 
                 var resp = PatchApiRequest(path, body);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
             // ====
@@ -770,16 +762,15 @@ namespace WiFiCO2Sensor
 
                 var resp = PostApiRequest(path, body);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
             // ====
@@ -792,16 +783,15 @@ namespace WiFiCO2Sensor
                 };
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetFwUpdateTextResponse retdata = JsonSerializer.Deserialize<DataClass.GetFwUpdateTextResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetFwUpdateTextResponse>(readTask.Result, options);
             }
 
             // ====
@@ -810,16 +800,15 @@ namespace WiFiCO2Sensor
                 var path = $"/version/app";
                 var resp = GetApiRequest(path, null);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetLatestAppVersionResponse retdata = JsonSerializer.Deserialize<DataClass.GetLatestAppVersionResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetLatestAppVersionResponse>(readTask.Result, options);
             }
 
             // ====
@@ -828,16 +817,15 @@ namespace WiFiCO2Sensor
                 var path = $"/version/sensors/{sensorId}";
                 var resp = GetApiRequest(path, null);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetFwVersionResponse retdata = JsonSerializer.Deserialize<DataClass.GetFwVersionResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetFwVersionResponse>(readTask.Result, options);
             }
 
             // ====
@@ -850,16 +838,15 @@ namespace WiFiCO2Sensor
                 };
                 var resp = GetApiRequest(path, q);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.GetLatestFwVersionResponse retdata = JsonSerializer.Deserialize<DataClass.GetLatestFwVersionResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.GetLatestFwVersionResponse>(readTask.Result, options);
             }
 
             // ====
@@ -870,16 +857,15 @@ namespace WiFiCO2Sensor
 
                 var resp = PostApiRequest(path, body);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
             // ====
@@ -890,16 +876,15 @@ namespace WiFiCO2Sensor
 
                 var resp = PostApiRequest(path, body);
 
-                var task2 = resp.Content.ReadAsStringAsync();
-                task2.Wait();
+                var readTask = resp.Content.ReadAsStringAsync();
+                readTask.Wait();
 
                 var options = new JsonSerializerOptions
                 {
                     Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping
 
                 };
-                DataClass.CommonResponse retdata = JsonSerializer.Deserialize<DataClass.CommonResponse>(task2.Result, options);
-                return retdata;
+                return JsonSerializer.Deserialize<DataClass.CommonResponse>(readTask.Result, options);
             }
 
         }
