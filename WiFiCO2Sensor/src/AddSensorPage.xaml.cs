@@ -41,9 +41,8 @@ namespace WiFiCO2Sensor
         /// <param name="args"></param>
         private void OnWpsButtonClicked(object sender, EventArgs args)
         {
-            WpsDescriptionPage wdp = new WpsDescriptionPage();
             // Shown modally, so the description page covers this page until it is dismissed.
-            Navigation.PushModalAsync(wdp);
+            Navigation.PushModalAsync(new WpsDescriptionPage());
         }
         
         /// <summary>
@@ -55,8 +54,7 @@ namespace WiFiCO2Sensor
         {
             // The QR code page is told to add the sensor in AP mode, although the button reads
             // "add new sensor".
-            QrCodePage qcp = new QrCodePage(WFEVS.CONNECTION_MODE.CONNECT_BY_AP_MODE);
-            Navigation.PushModalAsync(qcp);
+            Navigation.PushModalAsync(new QrCodePage(WFEVS.CONNECTION_MODE.CONNECT_BY_AP_MODE));
         }
         
         /// <summary>

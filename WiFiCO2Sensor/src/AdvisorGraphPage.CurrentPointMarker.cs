@@ -16,7 +16,7 @@ namespace WiFiCO2Sensor
             // The factory runs for each marker the chart realizes, so every point gets its own
             // ellipse and label.
             return new DataTemplate(() => {
-                Ellipse LabelDataMarker = new Ellipse()
+                Ellipse marker = new Ellipse()
                 {
                     Fill = new BrushTypeConverter().ConvertFromInvariantString("Red") as Brush,
                     HeightRequest = 20,
@@ -26,11 +26,11 @@ namespace WiFiCO2Sensor
                     StrokeThickness = 0
                 };
 
-                StackLayout stackLayout = new StackLayout
+                return new StackLayout
                 {
                     Orientation = StackOrientation.Vertical,
                     Children = {
-                        LabelDataMarker,
+                        marker,
                         new Label {
                             FontSize = (double) new FontSizeConverter().ConvertFromInvariantString("13"),
                             Text = (string) new TranslateExtension {
@@ -43,7 +43,6 @@ namespace WiFiCO2Sensor
                         },
                     },
                 };
-                return stackLayout;
             });
         }
     }

@@ -109,9 +109,8 @@ namespace WiFiCO2Sensor
             appSettingListData.Add(new MenuItems("", AppResources.STR_SENSOR_MOVE_COPY, AppResources.STR_SENSOR_MOVE_COPY_DESCRIPTION, true));
             appSettingListData.Add(new MenuItems("", AppResources.STR_SENSOR_RECEIVE, AppResources.STR_SENSOR_RECEIVE_DESCRIPTION, true));
 
-            String appInfo = AppInfo.VersionString;
             // The version row has no case in the switch, so tapping it only clears the selection.
-            appSettingListData.Add(new MenuItems(AppResources.STR_OTHER, AppResources.STR_APP_VERSION, appInfo , false));
+            appSettingListData.Add(new MenuItems(AppResources.STR_OTHER, AppResources.STR_APP_VERSION, AppInfo.VersionString, false));
             appSettingListData.Add(new MenuItems("",AppResources.STR_APP_LICENSES, "", true));
 
             appSettingList.ItemsSource = appSettingListData;
@@ -224,11 +223,10 @@ namespace WiFiCO2Sensor
 
                 try
                 {
-                    string result_text = result.Text;
                     // The QR text must decrypt to a JSON object of string values holding "mode"
                     // and "user". Any decrypt or parse failure, including a null result, falls
                     // into the catch and resumes scanning.
-                    var message = Uty.Decrypt(result_text);
+                    var message = Uty.Decrypt(result.Text);
 
                     Dictionary<string, string> personData = JsonConvert.DeserializeObject<Dictionary<string, string>>(message);
 

@@ -137,8 +137,8 @@ namespace WiFiCO2Sensor
         private async Task<bool> GetSsidList()
         {
             WFEVS comm = new WFEVS();
-            Byte[] s = WFEVS.GetSendDataFromPayload(comm.CreatePayload((int)WFEVS.Type.ReqSsidUpdate));
-            var result = await comm.CommTcp(sensroIpAddress, s);
+            Byte[] ssidUpdateCmd = WFEVS.GetSendDataFromPayload(comm.CreatePayload((int)WFEVS.Type.ReqSsidUpdate));
+            var result = await comm.CommTcp(sensroIpAddress, ssidUpdateCmd);
             if (result == true)
             {
                 if (comm.ssidList != null)
@@ -178,10 +178,10 @@ namespace WiFiCO2Sensor
             // A non-empty saved password fills the field and ticks the store box. Without one the
             // field is cleared and the box is unticked, so a password is saved only when the user
             // ticks it.
-            var passwordList = Uty.LoadSsidPassword((string)SsidComboBox.SelectedItem);
-            if (passwordList.Length > 0)
+            var savedPassword = Uty.LoadSsidPassword((string)SsidComboBox.SelectedItem);
+            if (savedPassword.Length > 0)
             {
-                InputPasswordText.Text = passwordList;
+                InputPasswordText.Text = savedPassword;
                 SwitchPasswordStore.IsChecked = true;
             }
             else
@@ -212,13 +212,13 @@ namespace WiFiCO2Sensor
 
                 // APへの接続要求
                 IndicatorText.Text = WiFiCO2Sensor.Resources.AppResources.STR_CONNECTING_NETWORK + "/" + ssidToConnect;
-                Byte[] getSsidC1Cmd = WFEVS.SetSsidCmd(ssidToConnect, passwordToConnect, 1);
+                Byte[] connectSsidCmd = WFEVS.SetSsidCmd(ssidToConnect, passwordToConnect, 1);
                 // A failed set request is retried once. The second result is not checked, and the
                 // flow carries on either way.
-                if (!await comm.CommTcpSetSsid(sensroIpAddress, getSsidC1Cmd))
+                if (!await comm.CommTcpSetSsid(sensroIpAddress, connectSsidCmd))
                 {
                     this.ssidText.Text = "retry CommTcp";
-                    await comm.CommTcpSetSsid(sensroIpAddress, getSsidC1Cmd);
+                    await comm.CommTcpSetSsid(sensroIpAddress, connectSsidCmd);
                 }
 
                 // 端末がWFCO2用アクセスポイントからのネットワークを削除

@@ -68,8 +68,7 @@ namespace WiFiCO2Sensor
                 {
                     // The chosen sensor is stored before the page is created, so it is already set
                     // when the page is built.
-                    string sensorId = item.SensorId;
-                    UserDataModel.GetInstance().CurrentSensorId = sensorId;
+                    UserDataModel.GetInstance().CurrentSensorId = item.SensorId;
                 }
 
                 // TargetType must be a Page subclass with a public parameterless constructor, or

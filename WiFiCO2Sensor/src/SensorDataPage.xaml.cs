@@ -167,11 +167,11 @@ namespace WiFiCO2Sensor
 
             // The flyout page is reloaded on a worker task, so the page appears without waiting
             // for it.
-            Task _ = new Task(() =>
+            Task reloadTask = new Task(() =>
             {
                 ((App)Application.Current).ReloadFlyoutPage();
             });
-            _.Start();
+            reloadTask.Start();
 
 
         }
@@ -281,7 +281,7 @@ namespace WiFiCO2Sensor
                         var timeSpan = UserDataModel.GetInstance().CurrentSensorDataDaySpan();
                         // A zero span is taken to mean no history for the day. Each chart is then
                         // swapped for its "no data" text.
-                        bool empty = timeSpan == TimeSpan.Zero ? true : false;
+                        bool empty = timeSpan == TimeSpan.Zero;
 
                         temperatureChart.IsVisible = !empty;
                         tempTextNoData.IsVisible = empty;

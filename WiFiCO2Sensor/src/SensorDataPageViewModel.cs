@@ -31,10 +31,10 @@ namespace WiFiCO2Sensor
             get { return UserDataModel.GetInstance().CurrentSensor?.name ?? ""; }
             set
             {
-                var ss = UserDataModel.GetInstance().CurrentSensor;
-                if (ss != null)
+                var sensor = UserDataModel.GetInstance().CurrentSensor;
+                if (sensor != null)
                 {
-                    ss.name = value;
+                    sensor.name = value;
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("SensorName"));
                 }
             }
@@ -44,11 +44,11 @@ namespace WiFiCO2Sensor
         {
             get
             {
-                var time = UserDataModel.GetInstance().CurrentSensorDataNow;
+                var sensorData = UserDataModel.GetInstance().CurrentSensorDataNow;
 
                 // "G" formats with the current culture. The dash placeholder appears only when no
                 // current reading exists.
-                return $"{Resources.AppResources.STR_UPDATE_TIME} : {time?.Time.ToString("G") ?? "----/--/-- --:--:--"}";
+                return $"{Resources.AppResources.STR_UPDATE_TIME} : {sensorData?.Time.ToString("G") ?? "----/--/-- --:--:--"}";
             } 
         }
         public int Co2 { get { return UserDataModel.GetInstance().CurrentSensorDataNow?.CO2 ?? 0; } }
@@ -65,19 +65,17 @@ namespace WiFiCO2Sensor
                 var sensordata = UserDataModel.GetInstance().CurrentSensorDataNow;
                 if (sensordata != null)
                 {
-                    List<DataClass.SensorData> list = new List<DataClass.SensorData> { sensordata };
-                    return list;
+                    return new List<DataClass.SensorData> { sensordata };
                 }
                 else
                 {
-                    List<DataClass.SensorData> list = new List<DataClass.SensorData> { 
+                    return new List<DataClass.SensorData> { 
                         new DataClass.SensorData { 
                             Temperature = 0,
                             Humidity = 0,
                             CO2 = 0,
                         } 
                     };
-                    return list;
                 }
             } 
         }
@@ -158,12 +156,10 @@ namespace WiFiCO2Sensor
             get
             {
                 var sensordata = UserDataModel.GetInstance().CurrentSensorDataNow;
-                ObservableCollection<ConfortablePoint> coll = new ObservableCollection<ConfortablePoint>
+                return new ObservableCollection<ConfortablePoint>
                 {
                     new ConfortablePoint { Temp = sensordata?.Temperature ?? 0, Humid = sensordata?.Humidity ?? 0 }
                 };
-
-                return coll;
             }
         }
 
@@ -171,8 +167,6 @@ namespace WiFiCO2Sensor
         {
             get
             {
-                var sensordata = UserDataModel.GetInstance().CurrentSensorDataNow;
-
                 return UpdateAdvisor();
             }
         }

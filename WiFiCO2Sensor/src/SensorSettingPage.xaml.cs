@@ -85,7 +85,6 @@ namespace WiFiCO2Sensor
 
             vm = new SensorDataPageViewModel();
             updatePageTitle(vm.SensorName);
-            var sensorData = UserDataModel.GetInstance().CurrentSensor;
             tempSensorSettings = UserDataModel.GetInstance().CurrentSensor;
             
             // リストに値を追加
@@ -338,8 +337,7 @@ namespace WiFiCO2Sensor
                             isBusyIndicator.IsVisible = false;
                             indicatorText.Text = AppResources.STR_LOADING;
                             settingList.IsEnabled = true;
-                            string complete = AppResources.STR_COMPLETE_UPDATE_FIRMWARE;
-                            await DisplayAlert(AppResources.STR_COMPLETE, complete, AppResources.STR_YES);
+                            await DisplayAlert(AppResources.STR_COMPLETE, AppResources.STR_COMPLETE_UPDATE_FIRMWARE, AppResources.STR_YES);
                             GetFwVersion();
                         });
                         break;
@@ -354,11 +352,10 @@ namespace WiFiCO2Sensor
                     // new version.
                     if (isBusyIndicator.IsVisible)
                     {
-                        string failed = AppResources.STR_FIRMWARE_UPDATE_FAIL;
                         isBusyIndicator.IsVisible = false;
                         indicatorText.Text = AppResources.STR_LOADING;
                         settingList.IsEnabled = true;
-                        await DisplayAlert(AppResources.STR_FAIL, failed, AppResources.STR_YES);
+                        await DisplayAlert(AppResources.STR_FAIL, AppResources.STR_FIRMWARE_UPDATE_FAIL, AppResources.STR_YES);
                     }
                 });
             }).Start();

@@ -39,8 +39,7 @@ namespace WiFiCO2Sensor
             QrView.Text = qrStr;
             QrView.ShowText = false;
             // Default QR settings are assigned after the text.
-            var options    = new Syncfusion.SfBarcode.XForms.QRBarcodeSettings();
-            QrView.SymbologySettings = options;
+            QrView.SymbologySettings = new Syncfusion.SfBarcode.XForms.QRBarcodeSettings();
         }
         public void SetQrDescText(string descStr)
         {

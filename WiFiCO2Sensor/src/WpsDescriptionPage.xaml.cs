@@ -17,8 +17,7 @@ namespace WiFiCO2Sensor
         {
             // The WPS mode makes the QR page search for sensors joined by the push-button
             // connection.
-            QrCodePage qrCodePage = new QrCodePage(WFEVS.CONNECTION_MODE.CONNECT_BY_WPS_MODE);
-            this.Navigation.PushModalAsync(qrCodePage);
+            this.Navigation.PushModalAsync(new QrCodePage(WFEVS.CONNECTION_MODE.CONNECT_BY_WPS_MODE));
         }
 
         private void BackButton_Clicked(object sender, EventArgs args)
